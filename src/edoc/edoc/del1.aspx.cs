@@ -1,0 +1,12 @@
+using System;
+
+namespace edoc.edoc
+{
+    public class BlankPage : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+
+    }
+}
