@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.IO;
-using PDFUtils;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 using System.Collections;

@@ -105,7 +105,7 @@ namespace edoc.edoc
                         DBHelper.Instance.ExeNonquery(sqlall, parms);
                     }
                         string savetemppath = "../temp/" + id.ToString() + "-" + this.ViewState["guid"];
-                        string fulltemppath = savetemppath + "." + extension;
+                        string fulltemppath = savetemppath + extension;
                         string fullservertemppath = Server.MapPath(savetemppath);
                         string fullservertemppath2 = Server.MapPath(fulltemppath);
 
@@ -113,9 +113,9 @@ namespace edoc.edoc
 
                         try
                         {
-                            if (File.Exists(fulltemppath))
+                            if (File.Exists(fullservertemppath2))
                             {
-                                File.Delete(fulltemppath);
+                                File.Delete(fullservertemppath2);
                             }
                         }
                         catch
@@ -123,9 +123,9 @@ namespace edoc.edoc
                         }
                         try
                         {
-                            if (Directory.Exists(fulltemppath))
+                            if (Directory.Exists(fullservertemppath))
                             {
-                                Directory.Delete(fulltemppath);
+                                Directory.Delete(fullservertemppath, true);
                             }
                         }
                         catch
@@ -155,7 +155,6 @@ namespace edoc.edoc
             string ContentType = f.ContentType;
             string FileName = System.IO.Path.GetFileName(f.FileName);
             String extension = System.IO.Path.GetExtension(f.FileName);
-            extension = extension.Replace(".", "");
 
             Byte[] docs = new Byte[ContentLength];
             float size = ContentLength / (float)1024;
@@ -188,7 +187,7 @@ namespace edoc.edoc
             param5.Value = ContentType;
             cmd.Parameters.Add(param5);
             SqlParameter param7 = new SqlParameter("@previewdocs", SqlDbType.Binary);
-            if (extension == "jpg" || extension == "jpeg" || extension == "png" || extension == "gif")
+            if (extension == ".jpg" || extension == ".jpeg" || extension == ".png" || extension == ".gif")
             {
                 param7.Value = DBNull.Value;
             }

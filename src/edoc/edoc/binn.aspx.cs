@@ -37,7 +37,7 @@ namespace edoc.edoc
                 bool isR = ps.MayReadTree;
                 if (isR == false)
                 {
-                    HttpContext.Current.Server.TransferRequest("../deny.aspx");
+                    Response.Redirect("../deny.aspx");
                     return;
                 }
 

@@ -1,0 +1,1 @@
+Console.WriteLine(typeof(Npgsql.NpgsqlConnection).Assembly.FullName);

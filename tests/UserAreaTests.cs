@@ -1,0 +1,247 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Net.Http;
+using Xunit;
+
+//用户区：登录、文件夹、权限、上传、下载、版本、重命名、标签、我的文档、移动、手机浏览
+public class UserAreaTests
+{
+    static Dictionary<string, string> F(params string[] kv)
+    {
+        var d = new Dictionary<string, string>();
+        for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
+        return d;
+    }
+
+    static string Uniq(string ext) { return Guid.NewGuid().ToString("N").Substring(0, 8) + ext; }
+
+    [Fact]
+    public void SignIn_MasterShowsNameAndAdminLinkOnlyToAdmins()
+    {
+        string admin = Site.Admin().Get("edoc/mydoc.aspx");
+        Assert.Contains("管理员", admin);
+        Assert.Contains("Admin/Doc_Mgr.aspx", admin);
+        string user = Site.User().Get("edoc/mydoc.aspx");
+        Assert.Contains("张三", user);
+        Assert.DoesNotContain("Admin/Doc_Mgr.aspx", user);
+        var anon = new Site();
+        anon.Get("edoc/mydoc.aspx");
+        Assert.EndsWith("login.aspx", anon.Location);
+        Assert.Contains("登录名或密码错误", new Site().Click("login.aspx", "btn_login", F("txt_username", "admin", "txt_password", "wrong")));
+    }
+
+    [Fact]
+    public void FolderTree_PlainUserSeesOnlyGrantedFolders()
+    {
+        string admin = Site.Admin().Get("edoc/ajax_getfolder.aspx");
+        Assert.Contains("财务部", admin);
+        var user = Site.User();
+        string root = user.Get("edoc/ajax_getfolder.aspx");
+        Assert.Contains("\"name\":\"公司文档\",\"isParent\":true", root);
+        Assert.DoesNotContain("财务部", root);
+        Assert.Contains("\"url\":\"#/公司文档/技术部\"", user.Get("edoc/ajax_getfolder.aspx?id=1"));
+    }
+
+    [Fact]
+    public void NewFolder_AddEditMoveDelete()
+    {
+        var s = Site.Admin();
+        string name = Uniq("");
+        s.Click("edoc/new.aspx?action=add&treeid=1", "btn_Submit", F("txt_foldername", name, "txt_note", "说明"));
+        DataRow row = Db.Row("select * from edoc_folder where foldername='" + name + "'");
+        int id = (int)row["id"];
+        Assert.Equal(".1." + id + ".", row["path"]);
+        Assert.Equal(Db.Scalar("select count(*) from edoc_foldersecurity where treeid=1"), Db.Scalar("select count(*) from edoc_foldersecurity where treeid=" + id));
+
+        s.Click("edoc/new.aspx?action=edit&treeid=" + id, "btn_edit", F("txt_newfoldername2", name + "改", "txt_note2", "新说明"));
+        Assert.Equal(name + "改", Db.Scalar("select foldername from edoc_folder where id=" + id));
+
+        s.Click("edoc/new.aspx?action=move&treeid=" + id, "btn_move", F("ddl_parentname", "3"));
+        Assert.Equal(".3." + id + ".", Db.Scalar("select path from edoc_folder where id=" + id));
+
+        s.Click("edoc/new.aspx?action=del&treeid=" + id, "btn_del");
+        Assert.Equal(1, Db.Scalar("select isdelete from edoc_folder where id=" + id));
+
+        s.Click("edoc/new.aspx?action=add&treeid=1&f=m", "btn_Submit", F("txt_foldername", Uniq("")));
+        Assert.Equal("../m/default.aspx?id=1", s.Location);
+    }
+
+    [Fact]
+    public void NewFolder_RefusesMovingIntoItselfOrItsSubFolder()
+    {
+        var s = Site.Admin();
+        Assert.Contains("无法将自己类移动到自己类中", s.Click("edoc/new.aspx?action=move&treeid=1", "btn_move", F("ddl_parentname", "1")));
+        Assert.Contains("无法将类别移到自己子类中", s.Click("edoc/new.aspx?action=move&treeid=1", "btn_move", F("ddl_parentname", "2")));
+        Assert.Equal(".1.2.", Db.Scalar("select path from edoc_folder where id=2"));
+    }
+
+    [Fact]
+    public void FolderSecurity_ListsRightsAndAddsPickedUsersToSubFolders()
+    {
+        var s = Site.Admin();
+        string list = s.Get("edoc/FolderSecurity.aspx?treeid=2&roletype=1");
+        Assert.Contains("zhangsan", list);
+        Assert.Contains("读写Write", list);
+
+        Assert.Contains("zhangsan", s.Get("Portals/Popup.aspx?type=user"));
+        string page = s.Click("Portals/Popup.aspx?type=user", "Search", F("txtAD", "zhang"));
+        Assert.Contains("parent.SetUser('zhangsan#')", s.Click("Portals/Popup.aspx?type=user", "btn_add", F("=BhMover1$right", "zhangsan"), page: page));
+
+        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('权限子', 3, '', 0)");
+        int sub = Convert.ToInt32(Db.Scalar("select max(id) from edoc_folder"));
+        Db.Exe("update edoc_folder set path='.3." + sub + ".' where id=" + sub);
+        s.Click("edoc/FolderSecrityAdd.aspx?treeid=3&roletype=0", null, F("rpt_roletype", "user", "txt_user", "zhangsan;", "cb_allowsub", "on", "cb_down", "on", "=__EVENTTARGET", "Add"));
+        Assert.Equal("download", Db.Scalar("select sectype from edoc_foldersecurity where treeid=" + sub + " and name='zhangsan' and roletype=0"));
+        Assert.NotNull(Db.Scalar("select id from edoc_foldersecurity where treeid=3 and name='zhangsan'"));
+
+        Assert.Contains("无权访问", Site.User().Get("edoc/FolderSecurity.aspx?treeid=1&roletype=0"));
+    }
+
+    [Fact]
+    public void IsNotice_SavesTheFolderSetting()
+    {
+        Site.Admin().Click("edoc/IsNotice.aspx?treeid=2", "btn_save", F("rbl_to", "1"));
+        Assert.Equal("1", Db.Scalar("select notice from edoc_folder where id=2"));
+    }
+
+    [Fact]
+    public void Gallery_SavesWholeFilesAndMergesChunks()
+    {
+        var s = Site.User();
+        string name = Uniq(".txt");
+        var whole = new MultipartFormDataContent { { new StringContent("2"), "currenttreeid" }, { new ByteArrayContent(Files.Text("整个")), "file", name } };
+        Assert.Equal("1", s.Send("Gallery/Gallery.aspx", whole));
+        DataRow row = Db.Row("select * from edoc_docs where filename='" + name + "'");
+        Assert.Equal(1, row["isbigfile"]);
+        Assert.Equal("整个", s.Get("edoc/binn.aspx?id=" + row["id"] + "&guid=" + row["guid"]));
+
+        string guid = Guid.NewGuid().ToString("N"), big = Uniq(".txt");
+        for (int i = 0; i < 2; i++)
+        {
+            var chunk = new MultipartFormDataContent { { new StringContent(i.ToString()), "chunk" }, { new StringContent("2"), "chunks" }, { new StringContent(guid), "guid" }, { new StringContent("upload"), "types" }, { new ByteArrayContent(Files.Text("第" + i + "块")), "file", big } };
+            Assert.Contains("\"hasError\" :\"false\"", s.Send("Gallery/Gallery.aspx", chunk));
+        }
+        var merge = new FormUrlEncodedContent(F("types", "merge", "chunk", "0", "guid", guid, "fileName", big, "filename", big, "length", "12", "mineType", "text/plain", "treeid", "2"));
+        Assert.Equal("1", s.Send("Gallery/Gallery.aspx", merge));
+        row = Db.Row("select * from edoc_docs where filename='" + big + "'");
+        Assert.Equal("第0块第1块", File.ReadAllText(Files.Web("edoc/" + row["bigfilepath"])));
+    }
+
+    [Fact]
+    public void FolderUpload_GoesToTheMatchingSubFolderAndChecksTypeAndUser()
+    {
+        string name = Uniq(".txt");
+        Assert.Contains("\"errorcode\":\"0\"", Site.Admin().Upload(1, "top/技术部/" + name, Files.Text("x")).Replace(" ", ""));
+        Assert.Equal(2, Db.Scalar("select treeid from edoc_docs where filename='" + name + "'"));
+        Assert.Contains("\"errorcode\":\"1\"", Site.Admin().Upload(1, "top/a.exe", Files.Text("x")).Replace(" ", ""));
+        Assert.Contains("\"errorcode\":\"5\"", new Site().Upload(1, "top/b.txt", Files.Text("x")).Replace(" ", ""));
+    }
+
+    [Fact]
+    public void SimpleUpload_SavesTheAttachment()
+    {
+        string html = Site.User().Click("SimlpeUploadFile.aspx?cid=7", "Button1", F("TextBox1", "附件"), Tuple.Create("FileUploader", "a.txt", Files.Text("附件内容")));
+        var m = System.Text.RegularExpressions.Regex.Match(html, "AddAttach\\('7','div_\\d+','/(uploads/[^']+)','a.txt'\\)");
+        Assert.True(m.Success, html);
+        Assert.Equal("附件内容", File.ReadAllText(Files.Web(m.Groups[1].Value)));
+    }
+
+    [Fact]
+    public void Binn_WatermarksPdfsAndDeniesWithoutReadRight()
+    {
+        var user = Site.User();
+        DataRow pdf = user.UploadDoc(2, Uniq(".pdf"), Files.Pdf("hello"));
+        user.Get("edoc/binn.aspx?id=" + pdf["id"] + "&guid=" + pdf["guid"]);
+        Assert.StartsWith("water/", user.Location);
+        byte[] marked = File.ReadAllBytes(Files.Web("edoc/" + user.Location));
+        Assert.NotEqual(((byte[])pdf["docs"]).Length, marked.Length);
+        user.Get("edoc/binn.aspx?down=1&id=" + pdf["id"] + "&guid=" + pdf["guid"]);
+        Assert.Equal("attachment", user.Last.Content.Headers.ContentDisposition.DispositionType);
+
+        DataRow secret = Site.Admin().UploadDoc(3, Uniq(".txt"), Files.Text("秘密"));
+        user.Get("edoc/binn.aspx?id=" + secret["id"] + "&guid=" + secret["guid"]);
+        Assert.EndsWith("deny.aspx", user.Location);
+        Assert.Equal("秘密", Site.Admin().Get("edoc/binn.aspx?id=" + secret["id"] + "&guid=" + secret["guid"]));
+    }
+
+    [Fact]
+    public void UpdateDoc_KeepsHistoryAndTheViewlogListsIt()
+    {
+        var s = Site.User();
+        DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("第一版"));
+        string url = "edoc/UpdateDoc.aspx?id=" + doc["id"] + "&treeid=2";
+        Assert.Contains("禁止上传.exe类型的文件", s.Click(url, "Button1", null, Tuple.Create("UploadFile", "x.exe", Files.Text("x"))));
+        s.Click(url, "Button1", F("cb_genhis", "on", "txt_comm", "第二版说明"), Tuple.Create("UploadFile", "new.txt", Files.Text("第二版")));
+        DataRow now = Db.Row("select * from edoc_docs where id=" + doc["id"]);
+        Assert.Equal(".txt", now["ext"]);
+        Assert.Equal("第二版", System.Text.Encoding.UTF8.GetString((byte[])now["docs"]));
+        Assert.Equal("第一版", System.Text.Encoding.UTF8.GetString((byte[])Db.Scalar("select docs from docs_logs where docid=" + doc["id"])));
+        Assert.Contains(doc["filename"].ToString(), s.Get("edoc/doc_viewlog.aspx?id=" + doc["id"]));
+    }
+
+    [Fact]
+    public void Rename_KeepsTheExtensionOfFilesAndRenamesFolders()
+    {
+        var s = Site.Admin();
+        DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("x"));
+        string name = Uniq("");
+        s.Click("edoc/rename.aspx?id=" + doc["id"] + "&isfolder=0&treeid=2", "btn_ok", F("txt_newname", name));
+        Assert.Equal(name + ".txt", Db.Scalar("select filename from edoc_docs where id=" + doc["id"]));
+        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('改名前', 3, '', 0)");
+        object id = Db.Scalar("select max(id) from edoc_folder");
+        s.Click("edoc/rename.aspx?id=" + id + "&isfolder=1&treeid=" + id, "btn_ok", F("txt_newname", "改名后"));
+        Assert.Equal("改名后", Db.Scalar("select foldername from edoc_folder where id=" + id));
+    }
+
+    [Fact]
+    public void Tags_AreSavedCountedAndListed()
+    {
+        var s = Site.Admin();
+        DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("x"));
+        string tag = Uniq("");
+        Assert.Contains("更新成功", s.Click("edoc/tag.aspx?id=" + doc["id"], "update", F("txt_tag", tag + "，合同", "txt_note", "备注")));
+        Assert.Equal(2, Db.Scalar("select count(*) from tags where edocid=" + doc["id"]));
+        Assert.Contains(tag, s.Get("edoc/pop_tag.aspx"));
+        Assert.Contains(doc["filename"].ToString(), s.Get("edoc/taglist.aspx?tagname=" + tag));
+    }
+
+    [Fact]
+    public void MyDoc_ListsMyDocumentsBySearch()
+    {
+        var s = Site.User();
+        string a = Uniq(".txt"), b = Uniq(".txt");
+        s.UploadDoc(2, a, Files.Text("x"));
+        s.UploadDoc(2, b, Files.Text("x"));
+        string html = s.Get("edoc/mydoc.aspx?key=" + a.Substring(0, 8));
+        Assert.Contains(a, html);
+        Assert.DoesNotContain(b, html);
+    }
+
+    [Fact]
+    public void MoveFile_MovesFilesAndFolders()
+    {
+        var s = Site.Admin();
+        DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("x"));
+        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('待移动', 1, '', 0)");
+        object id = Db.Scalar("select max(id) from edoc_folder");
+        Db.Exe("update edoc_folder set path='.1." + id + ".' where id=" + id);
+        s.Click("javascript/movefile.aspx?fileids=" + doc["id"] + "&folderids=" + id, "btn_move", F("ddl_parentname", "3"));
+        Assert.Equal(3, Db.Scalar("select treeid from edoc_docs where id=" + doc["id"]));
+        Assert.Equal(".3." + id + ".", Db.Scalar("select path from edoc_folder where id=" + id));
+    }
+
+    [Fact]
+    public void Mobile_ListsFolderWithLinksAsRightsAllow()
+    {
+        var s = Site.User();
+        string name = Uniq(".txt");
+        s.UploadDoc(2, name, Files.Text("x"));
+        string html = s.Get("m/default.aspx?id=2");
+        Assert.Contains(name, html);
+        Assert.Contains("upload_large_file.aspx?treeid=2", html);
+        Assert.DoesNotContain("new.aspx?action=add", html);
+        Assert.Contains("default.aspx?id=2", s.Get("m/default.aspx?id=1"));
+    }
+}
