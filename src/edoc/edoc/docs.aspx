@@ -132,7 +132,7 @@
         loadList(listUrl);
     }
 
-    $('#tools').on('click', '[data-pop]', function () { Pop($(this).attr('data-pop') + cur.id, 700, 520, $(this).text()); });
+    $('#tools').on('click', '[data-pop]', function () { Pop($(this).attr('data-pop') + cur.id, 800, 600, $(this).text()); });
     $('#list').on('click', '[data-act]', function () { ACTS[$(this).attr('data-act')][1]($(this).closest('tr')[0].dataset); })
         .on('click', 'a.folder', function () { openChild($(this).closest('tr').attr('data-id')); return false; })
         .on('click', '.pager a', function () {

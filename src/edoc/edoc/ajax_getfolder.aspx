@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="edoc.edoc.ajax_getfolder" %>

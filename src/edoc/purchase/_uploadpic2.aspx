@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="purchase.purchase._uploadpic2" %>
