@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Configuration;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -41,8 +42,18 @@ public class Helper
     public static DataTable ReadConfigXml(string path)
     {
         DataSet ds = new DataSet();
-        ds.ReadXml(HttpContext.Current.Server.MapPath(path));
+        ds.ReadXml(RealPath(HttpContext.Current.Server.MapPath(path)));
         return ds.Tables[0];
+    }
+
+    //文件名区分大小写时（Linux），按不区分大小写找到实际的路径
+    static string RealPath(string path)
+    {
+        if (File.Exists(path) || Directory.Exists(path)) return path;
+        string parent = RealPath(Path.GetDirectoryName(path));
+        string name = Path.GetFileName(path);
+        string found = Directory.Exists(parent) ? Directory.GetFileSystemEntries(parent).FirstOrDefault(e => string.Equals(Path.GetFileName(e), name, StringComparison.OrdinalIgnoreCase)) : null;
+        return found ?? Path.Combine(parent, name);
     }
 
     public static object ReadConfigValue(DataTable dt, string name)
