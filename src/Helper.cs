@@ -35,7 +35,8 @@ public class Helper
             config.AppSettings.Settings[key].Value = value ?? "";
         }
         config.Save(ConfigurationSaveMode.Modified);
-        ConfigurationManager.RefreshSection("appSettings");
+        //如 IIS：web.config 改动后应用程序重新启动，新的设置才生效
+        HttpRuntime.UnloadAppDomain();
     }
 
     //读取 App_Data 下的配置 xml，根元素的各子元素为一行中的列

@@ -73,10 +73,7 @@ public class AdminTests
     {
         var s = Site.Admin();
         Assert.Matches("公司文档\\(\\d+\\)", s.Get("Admin/Folder_Mgr.aspx"));
-        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('操作', 3, '', 0)");
-        int id = Convert.ToInt32(Db.Scalar("select max(id) from edoc_folder"));
-        Db.Exe("update edoc_folder set path='.3." + id + ".' where id=" + id);
-        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('操作子', " + id + ", '.3." + id + "." + (id + 1) + ".', 0)");
+        int id = Db.NewFolder("操作", 3), sub = Db.NewFolder("操作子", id);
         string url = "Admin/Folder_Op.aspx?treeid=" + id;
         Assert.Contains("../edoc/docs.aspx#/财务部/操作/", s.Get(url));
         s.Click(url, "btn_hide");
@@ -84,7 +81,7 @@ public class AdminTests
         s.Click(url, "btn_restore");
         Assert.Equal(0, Db.Scalar("select isdelete from edoc_folder where id=" + id));
         s.Click(url, "btn_restore_all");
-        Assert.Equal(0, Db.Scalar("select isdelete from edoc_folder where id=" + (id + 1)));
+        Assert.Equal(0, Db.Scalar("select isdelete from edoc_folder where id=" + sub));
         s.Click(url, "btn_delete");
         Assert.Equal(0, Db.Scalar("select count(*) from edoc_folder where path like '.3." + id + ".%'"));
     }
@@ -134,11 +131,9 @@ public class AdminTests
     {
         var s = Site.Admin();
         Db.Exe("insert into users_users (username, displayname, email) values ('bad', '坏地址', 'not an address')");
-        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete, notice) values ('通知', 3, '', 0, '1')");
-        object id = Db.Scalar("select max(id) from edoc_folder");
-        Db.Exe("update edoc_folder set path='.3." + id + ".' where id=" + id);
+        int id = Db.NewFolder("通知", 3);
         Db.Exe("insert into edoc_foldersecurity (treeid, attribute, name, roletype) values (" + id + ", 'user', 'bad', 0)");
-        s.UploadDoc(Convert.ToInt32(id), Uniq(".txt"), Files.Text("x"));
+        s.UploadDoc(id, Uniq(".txt"), Files.Text("x"));
         Db.Exe("truncate table send_log");
         s.Get("Admin/SendNotice.aspx?from=exe");
         Assert.Equal(0, Db.Scalar("select count(*) from send_log where sendto like '%not an address%'"));

@@ -21,7 +21,14 @@ public class Site
 
     public Site Login(string name, string password)
     {
-        Click("login.aspx", "btn_login", new Dictionary<string, string> { { "txt_username", name }, { "txt_password", password } });
+        //改动 web.config 后站点要重新启动一会儿
+        string page = Get("login.aspx");
+        for (int i = 0; i < 60 && !page.Contains("txt_username"); i++)
+        {
+            System.Threading.Thread.Sleep(500);
+            page = Get("login.aspx");
+        }
+        Click("login.aspx", "btn_login", new Dictionary<string, string> { { "txt_username", name }, { "txt_password", password } }, page: page);
         return this;
     }
 
@@ -91,6 +98,15 @@ public static class Db
     public static DataRow Row(string sql) { return Table(sql).Rows[0]; }
     public static object Scalar(string sql) { return DBHelper.Instance.ExeScalar(sql); }
     public static int Exe(string sql) { return DBHelper.Instance.ExeNonquery(sql); }
+
+    //在 parent 下建一个要邮件通知的文件夹，返回 id
+    public static int NewFolder(string name, int parent)
+    {
+        Exe("insert into edoc_folder (foldername, parentid, path, isdelete, notice) values ('" + name + "', " + parent + ", '', 0, '1')");
+        int id = Convert.ToInt32(Scalar("select max(id) from edoc_folder"));
+        Exe("update edoc_folder set path=" + (parent == 0 ? "'.'" : "(select path from edoc_folder where id=" + parent + ")") + "+'" + id + ".' where id=" + id);
+        return id;
+    }
 }
 
 //测试用的文件

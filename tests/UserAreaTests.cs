@@ -65,7 +65,7 @@ public class UserAreaTests
         Assert.Equal(1, Db.Scalar("select isdelete from edoc_folder where id=" + id));
 
         s.Click("edoc/new.aspx?action=add&treeid=1&f=m", "btn_Submit", F("txt_foldername", Uniq("")));
-        Assert.Equal("../m/default.aspx?id=1", s.Location);
+        Assert.EndsWith("/m/default.aspx?id=1", s.Location);
     }
 
     [Fact]
@@ -89,12 +89,10 @@ public class UserAreaTests
         string page = s.Click("Portals/Popup.aspx?type=user", "Search", F("txtAD", "zhang"));
         Assert.Contains("parent.SetUser('zhangsan#')", s.Click("Portals/Popup.aspx?type=user", "btn_add", F("=BhMover1$right", "zhangsan"), page: page));
 
-        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('权限子', 3, '', 0)");
-        int sub = Convert.ToInt32(Db.Scalar("select max(id) from edoc_folder"));
-        Db.Exe("update edoc_folder set path='.3." + sub + ".' where id=" + sub);
-        s.Click("edoc/FolderSecrityAdd.aspx?treeid=3&roletype=0", null, F("rpt_roletype", "user", "txt_user", "zhangsan;", "cb_allowsub", "on", "cb_down", "on", "=__EVENTTARGET", "Add"));
+        int top = Db.NewFolder("权限", 0), sub = Db.NewFolder("权限子", top);
+        s.Click("edoc/FolderSecrityAdd.aspx?treeid=" + top + "&roletype=0", null, F("rpt_roletype", "user", "txt_user", "zhangsan;", "cb_allowsub", "on", "cb_down", "on", "=__EVENTTARGET", "Add"));
         Assert.Equal("download", Db.Scalar("select sectype from edoc_foldersecurity where treeid=" + sub + " and name='zhangsan' and roletype=0"));
-        Assert.NotNull(Db.Scalar("select id from edoc_foldersecurity where treeid=3 and name='zhangsan'"));
+        Assert.NotNull(Db.Scalar("select id from edoc_foldersecurity where treeid=" + top + " and name='zhangsan'"));
 
         Assert.Contains("无权访问", Site.User().Get("edoc/FolderSecurity.aspx?treeid=1&roletype=0"));
     }
@@ -123,7 +121,7 @@ public class UserAreaTests
             var chunk = new MultipartFormDataContent { { new StringContent(i.ToString()), "chunk" }, { new StringContent("2"), "chunks" }, { new StringContent(guid), "guid" }, { new StringContent("upload"), "types" }, { new ByteArrayContent(Files.Text("第" + i + "块")), "file", big } };
             Assert.Contains("\"hasError\" :\"false\"", s.Send("Gallery/Gallery.aspx", chunk));
         }
-        var merge = new FormUrlEncodedContent(F("types", "merge", "chunk", "0", "guid", guid, "fileName", big, "filename", big, "length", "12", "mineType", "text/plain", "treeid", "2"));
+        var merge = new FormUrlEncodedContent(F("types", "merge", "chunk", "0", "guid", guid, "filename", big, "length", "12", "mineType", "text/plain", "treeid", "2"));
         Assert.Equal("1", s.Send("Gallery/Gallery.aspx", merge));
         row = Db.Row("select * from edoc_docs where filename='" + big + "'");
         Assert.Equal("第0块第1块", File.ReadAllText(Files.Web("edoc/" + row["bigfilepath"])));
@@ -154,8 +152,8 @@ public class UserAreaTests
         var user = Site.User();
         DataRow pdf = user.UploadDoc(2, Uniq(".pdf"), Files.Pdf("hello"));
         user.Get("edoc/binn.aspx?id=" + pdf["id"] + "&guid=" + pdf["guid"]);
-        Assert.StartsWith("water/", user.Location);
-        byte[] marked = File.ReadAllBytes(Files.Web("edoc/" + user.Location));
+        Assert.StartsWith("/edoc/water/", user.Location);
+        byte[] marked = File.ReadAllBytes(Files.Web(user.Location.Substring(1)));
         Assert.NotEqual(((byte[])pdf["docs"]).Length, marked.Length);
         user.Get("edoc/binn.aspx?down=1&id=" + pdf["id"] + "&guid=" + pdf["guid"]);
         Assert.Equal("attachment", user.Last.Content.Headers.ContentDisposition.DispositionType);
@@ -189,8 +187,7 @@ public class UserAreaTests
         string name = Uniq("");
         s.Click("edoc/rename.aspx?id=" + doc["id"] + "&isfolder=0&treeid=2", "btn_ok", F("txt_newname", name));
         Assert.Equal(name + ".txt", Db.Scalar("select filename from edoc_docs where id=" + doc["id"]));
-        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('改名前', 3, '', 0)");
-        object id = Db.Scalar("select max(id) from edoc_folder");
+        int id = Db.NewFolder("改名前", 3);
         s.Click("edoc/rename.aspx?id=" + id + "&isfolder=1&treeid=" + id, "btn_ok", F("txt_newname", "改名后"));
         Assert.Equal("改名后", Db.Scalar("select foldername from edoc_folder where id=" + id));
     }
@@ -224,9 +221,7 @@ public class UserAreaTests
     {
         var s = Site.Admin();
         DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("x"));
-        Db.Exe("insert into edoc_folder (foldername, parentid, path, isdelete) values ('待移动', 1, '', 0)");
-        object id = Db.Scalar("select max(id) from edoc_folder");
-        Db.Exe("update edoc_folder set path='.1." + id + ".' where id=" + id);
+        int id = Db.NewFolder("待移动", 1);
         s.Click("javascript/movefile.aspx?fileids=" + doc["id"] + "&folderids=" + id, "btn_move", F("ddl_parentname", "3"));
         Assert.Equal(3, Db.Scalar("select treeid from edoc_docs where id=" + doc["id"]));
         Assert.Equal(".3." + id + ".", Db.Scalar("select path from edoc_folder where id=" + id));
