@@ -7,7 +7,7 @@ run=$root/.run
 mkdir -p "$run"
 port=${EDOC_PORT:-8080}
 pgver=$(ls /etc/postgresql | sort -n | tail -1)
-pg_ctlcluster "$pgver" main start 2>/dev/null || true
+pg_ctlcluster "$pgver" main status >/dev/null 2>&1 || { pg_ctlcluster "$pgver" main start; echo "$pgver" > "$run/pg.started"; }
 until su postgres -c "psql -qtAc 'select 1'" >/dev/null 2>&1; do sleep 1; done
 su postgres -c "psql -qtAc \"select 1 from pg_roles where rolname='edoc'\"" | grep -q 1 || su postgres -c "psql -qc \"create role edoc login password 'edoc'\""
 fresh=0
