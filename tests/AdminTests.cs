@@ -3,19 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using Xunit;
+using static Site;
 
 //后台：文档、回收站、历史版本、文件夹、导出、清理、邮件通知、预览设置
 public class AdminTests
 {
-    static Dictionary<string, string> F(params string[] kv)
-    {
-        var d = new Dictionary<string, string>();
-        for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-        return d;
-    }
-
-    static string Uniq(string ext) { return Guid.NewGuid().ToString("N").Substring(0, 8) + ext; }
-
     [Fact]
     public void AdminPages_SendPlainUsersToDeny()
     {

@@ -3,12 +3,11 @@ using System.Data;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Site;
 
 //预览与转换：内置文本、kkFileView、OfficeWeb365、压缩包、Office 与 DWG 转 PDF
 public class PreviewTests
 {
-    static string Uniq(string ext) { return Guid.NewGuid().ToString("N").Substring(0, 8) + ext; }
-
     static string Q(DataRow doc) { return "?id=" + doc["id"] + "&guid=" + doc["guid"]; }
 
     [Fact]

@@ -16,6 +16,16 @@ public class Site
     readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Url), Timeout = TimeSpan.FromMinutes(3) };
     public HttpResponseMessage Last;
 
+    //字段表：名, 值, 名, 值 ...
+    public static Dictionary<string, string> F(params string[] kv)
+    {
+        var d = new Dictionary<string, string>();
+        for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
+        return d;
+    }
+
+    public static string Uniq(string ext) { return Guid.NewGuid().ToString("N").Substring(0, 8) + ext; }
+
     public static Site Admin() { return new Site().Login("admin", "admin123"); }
     public static Site User() { return new Site().Login("zhangsan", "user123"); }
 
@@ -28,7 +38,7 @@ public class Site
             System.Threading.Thread.Sleep(500);
             page = Get("login.aspx");
         }
-        Click("login.aspx", "btn_login", new Dictionary<string, string> { { "txt_username", name }, { "txt_password", password } }, page: page);
+        Click("login.aspx", "btn_login", F("txt_username", name, "txt_password", password), page: page);
         return this;
     }
 

@@ -4,19 +4,11 @@ using System.Data;
 using System.IO;
 using System.Net.Http;
 using Xunit;
+using static Site;
 
 //用户区：登录、文件夹、权限、上传、下载、版本、重命名、标签、我的文档、移动、手机浏览
 public class UserAreaTests
 {
-    static Dictionary<string, string> F(params string[] kv)
-    {
-        var d = new Dictionary<string, string>();
-        for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-        return d;
-    }
-
-    static string Uniq(string ext) { return Guid.NewGuid().ToString("N").Substring(0, 8) + ext; }
-
     [Fact]
     public void SignIn_MasterShowsNameAndAdminLinkOnlyToAdmins()
     {
