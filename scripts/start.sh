@@ -20,7 +20,7 @@ standin="dotnet $root/stubs/sqlserver/bin/sqlserver-standin.dll"
 [ "$fresh" = 1 ] && $standin --load "$root/src/edoc/App_Data/edoc.sql" --database edoc --user edoc --password edoc
 nohup $standin > "$run/sqlserver.log" 2>&1 & echo $! > "$run/sqlserver.pid"
 waitport 1433
-nohup python3 -m smtpd -n -c DebuggingServer 127.0.0.1:2525 > "$run/mail.log" 2>&1 & echo $! > "$run/mail.pid"
+nohup /usr/bin/python3 -m smtpd -n -c DebuggingServer 127.0.0.1:2525 > "$run/mail.log" 2>&1 & echo $! > "$run/mail.pid"
 
 cd "$root/src/edoc"
 MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$root/src/edoc" /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 & echo $! > "$run/fastcgi.pid"

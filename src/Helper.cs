@@ -111,7 +111,7 @@ public class Helper
         for (int i = 1; i <= pages; i++)
         {
             if (i == current)
-                sb.Append("<span class=\"layui-laypage-curr\"><em>" + i + "</em></span>");
+                sb.Append("<span class=\"layui-laypage-curr\"><em class=\"layui-laypage-em\"></em><em>" + i + "</em></span>");
             else
                 sb.Append("<a href=\"" + prefix + "currentpage=" + i + "\">" + i + "</a>");
         }

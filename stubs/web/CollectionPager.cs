@@ -36,7 +36,7 @@ namespace SiteUtils
             writer.Write("<div class=\"layui-box layui-laypage\">");
             for (int i = 1; i <= paged.PageCount; i++)
             {
-                writer.Write(i == paged.CurrentPageIndex + 1 ? "<span class=\"layui-laypage-curr\"><em>" + i + "</em></span>" : "<a href=\"" + url + "page=" + i + "\">" + i + "</a>");
+                writer.Write(i == paged.CurrentPageIndex + 1 ? "<span class=\"layui-laypage-curr\"><em class=\"layui-laypage-em\"></em><em>" + i + "</em></span>" : "<a href=\"" + url + "page=" + i + "\">" + i + "</a>");
             }
             writer.Write("</div>");
         }
