@@ -3,6 +3,7 @@
 set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
 bash "$root/scripts/setup.sh"
+bash "$root/scripts/stop.sh"
 run=$root/.run
 mkdir -p "$run"
 port=${EDOC_PORT:-8080}
