@@ -7,5 +7,6 @@ for s in fastcgi mail sqlserver; do
   rm -f "$run/$s.pid"
 done
 pkill -f "fastcgi-mono-server4.exe /applications=/:$(dirname "$run")" 2>/dev/null
+pkill -f "$(dirname "$run")/stubs/sqlserver/bin/sqlserver-standin.dll" 2>/dev/null
 [ -f "$run/pg.started" ] && pg_ctlcluster "$(cat "$run/pg.started")" main stop && rm -f "$run/pg.started"
 exit 0
