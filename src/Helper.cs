@@ -18,9 +18,12 @@ public class Helper
         return ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
     }
 
+    //网站中从 web.config 读取（UpdateWebconfig 保存后即生效），其他程序从其配置读取
     public static string GetWebconfig(string key)
     {
-        return ConfigurationManager.AppSettings[key] ?? "";
+        if (HttpContext.Current == null) return ConfigurationManager.AppSettings[key] ?? "";
+        KeyValueConfigurationElement e = WebConfigurationManager.OpenWebConfiguration("~").AppSettings.Settings[key];
+        return e == null ? "" : e.Value;
     }
 
     public static void UpdateWebconfig(string key, string value)
@@ -35,8 +38,6 @@ public class Helper
             config.AppSettings.Settings[key].Value = value ?? "";
         }
         config.Save(ConfigurationSaveMode.Modified);
-        //如 IIS：web.config 改动后应用程序重新启动，新的设置才生效
-        HttpRuntime.UnloadAppDomain();
     }
 
     //读取 App_Data 下的配置 xml，根元素的各子元素为一行中的列

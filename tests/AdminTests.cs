@@ -125,10 +125,17 @@ public class AdminTests
         Db.Exe("insert into users_users (username, displayname, email) values ('bad', '坏地址', 'not an address')");
         int id = Db.NewFolder("通知", 3);
         Db.Exe("insert into edoc_foldersecurity (treeid, attribute, name, roletype) values (" + id + ", 'user', 'bad', 0)");
-        s.UploadDoc(id, Uniq(".txt"), Files.Text("x"));
-        Db.Exe("truncate table send_log");
-        s.Get("Admin/SendNotice.aspx?from=exe");
-        Assert.Equal(0, Db.Scalar("select count(*) from send_log where sendto like '%not an address%'"));
+        try
+        {
+            s.UploadDoc(id, Uniq(".txt"), Files.Text("x"));
+            Db.Exe("truncate table send_log");
+            s.Get("Admin/SendNotice.aspx?from=exe");
+            Assert.Equal(0, Db.Scalar("select count(*) from send_log where sendto like '%not an address%'"));
+        }
+        finally
+        {
+            Db.Exe("delete from users_users where username='bad'");
+        }
     }
 
     [Fact]

@@ -31,14 +31,7 @@ public class Site
 
     public Site Login(string name, string password)
     {
-        //改动 web.config 后站点要重新启动一会儿
-        string page = Get("login.aspx");
-        for (int i = 0; i < 60 && !page.Contains("txt_username"); i++)
-        {
-            System.Threading.Thread.Sleep(500);
-            page = Get("login.aspx");
-        }
-        Click("login.aspx", "btn_login", F("txt_username", name, "txt_password", password), page: page);
+        Click("login.aspx", "btn_login", F("txt_username", name, "txt_password", password));
         return this;
     }
 
