@@ -187,7 +187,7 @@ namespace edoc.edoc
             param5.Value = ContentType;
             cmd.Parameters.Add(param5);
             SqlParameter param7 = new SqlParameter("@previewdocs", SqlDbType.Binary);
-            if (extension == ".jpg" || extension == ".jpeg" || extension == ".png" || extension == ".gif")
+            if (extension == "jpg" || extension == "jpeg" || extension == "png" || extension == "gif")
             {
                 param7.Value = DBNull.Value;
             }
