@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Web;
 using System.Xml;
@@ -78,10 +80,12 @@ public class eDocHelper
         StringBuilder sb = new StringBuilder();
         using (ZipArchive zip = ZipFile.OpenRead(path))
         {
+            if (ext == ".xlsx")
+                sb.Append(SheetText(zip));
             foreach (ZipArchiveEntry entry in zip.Entries)
             {
                 string n = entry.FullName;
-                if (n == "word/document.xml" || n == "xl/sharedStrings.xml" || (n.StartsWith("ppt/slides/slide") && n.EndsWith(".xml")))
+                if (n == "word/document.xml" || (n.StartsWith("ppt/slides/slide") && n.EndsWith(".xml")))
                 {
                     using (XmlReader r = XmlReader.Create(entry.Open()))
                     {
@@ -101,5 +105,40 @@ public class eDocHelper
             }
         }
         return HttpUtility.HtmlEncode(sb.ToString()).Replace("\n", "<br/>");
+    }
+
+    //Excel 各工作表（按工作簿中的次序）逐行的单元格：文字取自共享字符串，数字照存
+    static string SheetText(ZipArchive zip)
+    {
+        List<string> strings = new List<string>();
+        foreach (XmlNode si in Load(zip, "xl/sharedStrings.xml").SelectNodes("//*[local-name()='si']"))
+            strings.Add(string.Concat(si.SelectNodes(".//*[local-name()='t']").Cast<XmlNode>().Select(t => t.InnerText)));
+        XmlDocument rels = Load(zip, "xl/_rels/workbook.xml.rels");
+        StringBuilder sb = new StringBuilder();
+        foreach (XmlElement sheet in Load(zip, "xl/workbook.xml").SelectNodes("//*[local-name()='sheet']"))
+        {
+            string rid = sheet.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            string target = ((XmlElement)rels.SelectSingleNode("//*[@Id='" + rid + "']")).GetAttribute("Target");
+            foreach (XmlNode row in Load(zip, target.StartsWith("/") ? target.Substring(1) : "xl/" + target).SelectNodes("//*[local-name()='row']"))
+            {
+                foreach (XmlElement c in row.SelectNodes("*[local-name()='c']"))
+                {
+                    string v = c.GetAttribute("t") == "inlineStr" ? c.InnerText : c.SelectSingleNode("*[local-name()='v']")?.InnerText;
+                    sb.Append(c.GetAttribute("t") == "s" ? strings[int.Parse(v)] : v).Append(" ");
+                }
+                sb.Append("\n");
+            }
+        }
+        return sb.ToString();
+    }
+
+    static XmlDocument Load(ZipArchive zip, string name)
+    {
+        XmlDocument doc = new XmlDocument();
+        ZipArchiveEntry entry = zip.GetEntry(name);
+        if (entry != null)
+            using (Stream s = entry.Open())
+                doc.Load(s);
+        return doc;
     }
 }

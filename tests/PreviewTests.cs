@@ -18,6 +18,18 @@ public class PreviewTests
         Assert.Contains("第一版正文", s.Get("edoc/preview.aspx" + Q(doc)));
         s.Click("edoc/UpdateDoc.aspx?id=" + doc["id"] + "&treeid=2", "Button1", null, Tuple.Create("UploadFile", "b.docx", Files.Docx("第二版正文")));
         Assert.Contains("第二版正文", s.Get("edoc/preview.aspx" + Q(doc)));
+
+        string ns = "xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"";
+        Func<string, string, string> cell = (r, v) => "<c r=\"" + r + "\"" + (v.StartsWith("s") ? " t=\"s\"><v>" + v.Substring(1) : "><v>" + v) + "</v></c>";
+        DataRow xlsx = s.UploadDoc(2, Uniq(".xlsx"), Files.Zip(
+            "xl/workbook.xml", "<workbook " + ns + " xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"表一\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>",
+            "xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Target=\"worksheets/sheet1.xml\"/></Relationships>",
+            "xl/sharedStrings.xml", "<sst " + ns + "><si><t>名称</t></si><si><t>数量</t></si><si><t>甲</t></si><si><t>乙</t></si></sst>",
+            "xl/worksheets/sheet1.xml", "<worksheet " + ns + "><sheetData><row r=\"1\">" + cell("A1", "s0") + cell("B1", "s1") + "</row><row r=\"2\">" + cell("A2", "s2") + cell("B2", "100")
+                + "</row><row r=\"3\">" + cell("A3", "s3") + cell("B3", "200") + "</row></sheetData></worksheet>"));
+        string sheet = s.Get("edoc/preview.aspx" + Q(xlsx));
+        foreach (string row in new[] { "名称 数量", "甲 100", "乙 200" })
+            Assert.Contains(row, sheet);
     }
 
     [Fact]
@@ -39,10 +51,10 @@ public class PreviewTests
     public void Archive_ListsFoldersFirstAndServesFilesOnlyFromTemp()
     {
         var s = Site.Admin();
-        DataRow zip = s.UploadDoc(2, Uniq(".zip"), Files.Zip("a.txt", "甲", "sub/b.txt", "乙"));
+        DataRow zip = s.UploadDoc(2, Uniq(".zip"), Files.Zip("a.txt", "甲", "sub+/C++ 笔记.txt", "乙"));
         string html = s.Get("edoc/PreviewRar.aspx" + Q(zip));
-        Assert.True(html.IndexOf(">sub<") >= 0 || html.IndexOf("> sub <") >= 0, html);
-        Assert.True(html.IndexOf("sub") < html.IndexOf("a.txt"));
+        Assert.True(html.IndexOf(">sub+<") >= 0 || html.IndexOf("> sub+ <") >= 0, html);
+        Assert.True(html.IndexOf("sub+") < html.IndexOf("a.txt"));
         string folder = Regex.Match(html, "Previewrar.aspx\\?path=([^ >\"]+)").Groups[1].Value;
         string sub = s.Get("edoc/Previewrar.aspx?path=" + folder);
         string file = Regex.Match(sub, "GetFile.aspx\\?path=([^ >\"]+)").Groups[1].Value;

@@ -125,6 +125,17 @@ public class UserAreaTests
         string name = Uniq(".txt");
         Assert.Contains("\"errorcode\":\"0\"", Site.Admin().Upload(1, "top/技术部/" + name, Files.Text("x")).Replace(" ", ""));
         Assert.Equal(2, Db.Scalar("select treeid from edoc_docs where filename='" + name + "'"));
+        //同一次登录里上传到两个各有“子一”的文件夹；a 的“子一”早于 a 建成，后被移入 a
+        int sub = Db.NewFolder("子一", 0), a = Db.NewFolder(Uniq(""), 0), b = Db.NewFolder(Uniq(""), 0), sub2 = Db.NewFolder("子一", b);
+        Db.Exe("update edoc_folder set parentid=" + a + ", path='." + a + "." + sub + ".' where id=" + sub);
+        var s = Site.Admin();
+        foreach (int folder in new[] { a, b })
+        {
+            s.Get("edoc/upload_large_file.aspx?treeid=" + folder);
+            Assert.Contains("\"errorcode\":\"0\"", s.Upload(folder, "本地/子一/" + folder + name, Files.Text("x")).Replace(" ", ""));
+        }
+        Assert.Equal(sub, Db.Scalar("select treeid from edoc_docs where filename='" + a + name + "'"));
+        Assert.Equal(sub2, Db.Scalar("select treeid from edoc_docs where filename='" + b + name + "'"));
         Assert.Contains("\"errorcode\":\"1\"", Site.Admin().Upload(1, "top/a.exe", Files.Text("x")).Replace(" ", ""));
         Assert.Contains("\"errorcode\":\"5\"", new Site().Upload(1, "top/b.txt", Files.Text("x")).Replace(" ", ""));
     }
@@ -147,6 +158,11 @@ public class UserAreaTests
         Assert.StartsWith("/edoc/water/", user.Location);
         byte[] marked = File.ReadAllBytes(Files.Web(user.Location.Substring(1)));
         Assert.NotEqual(((byte[])pdf["docs"]).Length, marked.Length);
+        //水印斜排，逐字成行：去掉空白后比对
+        var info = new System.Diagnostics.ProcessStartInfo("pdftotext", "-raw " + Files.Web(user.Location.Substring(1)) + " -") { UseShellExecute = false, RedirectStandardOutput = true };
+        string text = System.Text.RegularExpressions.Regex.Replace(System.Diagnostics.Process.Start(info).StandardOutput.ReadToEnd(), "\\s", "");
+        foreach (string mark in new[] { "张三", "内部文件请勿外泄", DateTime.Now.ToString("yyyy-MM-dd") })
+            Assert.Contains(mark, text);
         user.Get("edoc/binn.aspx?down=1&id=" + pdf["id"] + "&guid=" + pdf["guid"]);
         Assert.Equal("attachment", user.Last.Content.Headers.ContentDisposition.DispositionType);
 
@@ -169,6 +185,17 @@ public class UserAreaTests
         Assert.Equal("第二版", System.Text.Encoding.UTF8.GetString((byte[])now["docs"]));
         Assert.Equal("第一版", System.Text.Encoding.UTF8.GetString((byte[])Db.Scalar("select docs from docs_logs where docid=" + doc["id"])));
         Assert.Contains(doc["filename"].ToString(), s.Get("edoc/doc_viewlog.aspx?id=" + doc["id"]));
+
+        //上传页存于磁盘的文件：两次更新后给出最新版，每个历史版本给出它自己的内容
+        string big = Uniq(".txt");
+        s.Send("Gallery/Gallery.aspx", new MultipartFormDataContent { { new StringContent("2"), "currenttreeid" }, { new ByteArrayContent(Files.Text("甲版")), "file", big } });
+        doc = Db.Row("select * from edoc_docs where filename='" + big + "'");
+        foreach (string version in new[] { "乙版", "丙版" })
+            s.Click("edoc/UpdateDoc.aspx?id=" + doc["id"] + "&treeid=2", "Button1", F("cb_genhis", "on"), Tuple.Create("UploadFile", big, Files.Text(version)));
+        Assert.Equal("丙版", s.Get("edoc/binn.aspx?id=" + doc["id"] + "&guid=" + doc["guid"]));
+        DataTable logs = Db.Table("select id from docs_logs where docid=" + doc["id"] + " order by id");
+        Assert.Equal("甲版", s.Get("edoc/binn.aspx?table=docs_logs&down=1&id=" + logs.Rows[0]["id"]));
+        Assert.Equal("乙版", s.Get("edoc/binn.aspx?table=docs_logs&down=1&id=" + logs.Rows[1]["id"]));
     }
 
     [Fact]
@@ -214,9 +241,12 @@ public class UserAreaTests
         var s = Site.Admin();
         DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("x"));
         int id = Db.NewFolder("待移动", 1);
-        s.Click("javascript/movefile.aspx?fileids=" + doc["id"] + "&folderids=" + id, "btn_move", F("ddl_parentname", "3"));
-        Assert.Equal(3, Db.Scalar("select treeid from edoc_docs where id=" + doc["id"]));
-        Assert.Equal(".3." + id + ".", Db.Scalar("select path from edoc_folder where id=" + id));
+        string later = Uniq("");
+        int to = Db.NewFolder(later, 0);
+        s.Click("javascript/movefile.aspx?fileids=" + doc["id"] + "&folderids=" + id, "btn_move", F("ddl_parentname", to.ToString()));
+        Assert.Equal(to, Db.Scalar("select treeid from edoc_docs where id=" + doc["id"]));
+        Assert.Equal("." + to + "." + id + ".", Db.Scalar("select path from edoc_folder where id=" + id));
+        Assert.Contains("\"url\":\"#/" + later + "/待移动\"", s.Get("edoc/ajax_getfolder.aspx?id=" + to));
     }
 
     [Fact]

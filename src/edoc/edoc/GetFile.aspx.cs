@@ -10,7 +10,7 @@ namespace edoc.edoc
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            String fullFileName = Server.UrlDecode(Request.QueryString["path"]);
+            String fullFileName = Request.QueryString["path"];
             if (!IsInTempFolder(fullFileName))
             {
                 Response.StatusCode = 404;

@@ -109,7 +109,7 @@ namespace edoc.edoc
             }
             else
             {
-                string requested = Server.UrlDecode(Request.QueryString["path"]);
+                string requested = Request.QueryString["path"];
                 if (!IsInTempFolder(requested))
                 {
                     Response.StatusCode = 404;

@@ -95,8 +95,8 @@ namespace edoc.edoc
                     if (cb_genhis.Checked)
                     {
 
-                        string sqlall = @" insert into docs_logs(docid,createdate,username,filename,ext,length,contenttype,docs,size,guid,uid,note) 
-                         select id, GETDATE(),@username,filename,ext,length,contenttype,docs,size,guid,uid,note from edoc_docs where id=" + id;
+                        string sqlall = @" insert into docs_logs(docid,createdate,username,filename,ext,length,contenttype,docs,size,guid,uid,note,isbigfile,bigfilepath) 
+                         select id, GETDATE(),@username,filename,ext,length,contenttype,docs,size,guid,uid,note,isbigfile,bigfilepath from edoc_docs where id=" + id;
 
                         SqlParameter[] parms = new SqlParameter[]
                           {
@@ -165,7 +165,7 @@ namespace edoc.edoc
             cmd.Connection = conn;
 
             cmd.CommandText = " update edoc_docs set filename=@filename, docs=@docs, ext=@ext, length=@length,"
-                         + "contenttype=@contenttype, size=@size, username=@username, uid=@uid, note=@note, previewdocs=@previewdocs where id=@id and treeid=@treeid ";
+                         + "contenttype=@contenttype, size=@size, username=@username, uid=@uid, note=@note, previewdocs=@previewdocs, isbigfile=0 where id=@id and treeid=@treeid ";
 
 
             SqlParameter param = new SqlParameter("@username", SqlDbType.NVarChar, 200);

@@ -62,7 +62,7 @@ FROM  [edoc_folder] where isdelete=0 and parentid=" + int.Parse(id).ToString() +
                 sql1 = @" 
              declare @result nvarchar(500)
              set @result='/'
-             select @result=@result+foldername+'/' from edoc_folder where  id in (-1" + dr["path"].ToString().Replace(".", ",") + @" -1 )  select @result";
+             select @result=@result+foldername+'/' from edoc_folder where  id in (-1" + dr["path"].ToString().Replace(".", ",") + @" -1 ) order by len(path)  select @result";
                 comm.CommandText = sql1;
                 string co = comm.ExecuteScalar()?.ToString() ?? "";
                 if (co.EndsWith("/"))

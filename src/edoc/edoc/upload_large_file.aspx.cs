@@ -9,7 +9,8 @@ namespace edoc.edoc
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-
+            Session.Remove("upload");
+            Session.Remove("curr");
         }
     }
 }

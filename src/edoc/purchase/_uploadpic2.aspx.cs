@@ -158,7 +158,7 @@ namespace purchase.purchase
                     sql = @" 
              declare @result nvarchar(500)
              set @result='/'
-             select @result=@result+foldername+'/' from edoc_folder where id in (-1" + dr["path"].ToString().Replace(".", ",") + @"-2)  select @result";
+             select @result=@result+foldername+'/' from edoc_folder where id in (-1" + dr["path"].ToString().Replace(".", ",") + @"-2) order by len(path)  select @result";
 
                     cmd2.CommandText = sql;
                     path2 = cmd2.ExecuteScalar()?.ToString() ?? "";
@@ -199,7 +199,7 @@ namespace purchase.purchase
                 sql = @" 
                      declare @result nvarchar(500)
                      set @result='/'
-                     select @result=@result+foldername+'/' from edoc_folder where  id in (-1" + cid.Replace (".", ",") + @"-2)  select @result";
+                     select @result=@result+foldername+'/' from edoc_folder where  id in (-1" + cid.Replace (".", ",") + @"-2) order by len(path)  select @result";
                 string path = DBHelper.Instance.ExeScalar(sql).ToString();
                 if (path.EndsWith("/"))
                 {
