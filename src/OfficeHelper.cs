@@ -123,8 +123,9 @@ public class eDocHelper
             {
                 foreach (XmlElement c in row.SelectNodes("*[local-name()='c']"))
                 {
-                    string v = c.GetAttribute("t") == "inlineStr" ? c.InnerText : c.SelectSingleNode("*[local-name()='v']")?.InnerText;
-                    sb.Append(c.GetAttribute("t") == "s" ? strings[int.Parse(v)] : v).Append(" ");
+                    string t = c.GetAttribute("t");
+                    string v = t == "inlineStr" ? c.InnerText : c.SelectSingleNode("*[local-name()='v']")?.InnerText;
+                    sb.Append(t == "s" ? strings[int.Parse(v)] : v).Append(" ");
                 }
                 sb.Append("\n");
             }

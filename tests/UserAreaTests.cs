@@ -156,10 +156,11 @@ public class UserAreaTests
         DataRow pdf = user.UploadDoc(2, Uniq(".pdf"), Files.Pdf("hello"));
         user.Get("edoc/binn.aspx?id=" + pdf["id"] + "&guid=" + pdf["guid"]);
         Assert.StartsWith("/edoc/water/", user.Location);
-        byte[] marked = File.ReadAllBytes(Files.Web(user.Location.Substring(1)));
+        string water = Files.Web(user.Location.Substring(1));
+        byte[] marked = File.ReadAllBytes(water);
         Assert.NotEqual(((byte[])pdf["docs"]).Length, marked.Length);
         //水印斜排，逐字成行：去掉空白后比对
-        var info = new System.Diagnostics.ProcessStartInfo("pdftotext", "-raw " + Files.Web(user.Location.Substring(1)) + " -") { UseShellExecute = false, RedirectStandardOutput = true };
+        var info = new System.Diagnostics.ProcessStartInfo("pdftotext", "-raw " + water + " -") { UseShellExecute = false, RedirectStandardOutput = true };
         string text = System.Text.RegularExpressions.Regex.Replace(System.Diagnostics.Process.Start(info).StandardOutput.ReadToEnd(), "\\s", "");
         foreach (string mark in new[] { "张三", "内部文件请勿外泄", DateTime.Now.ToString("yyyy-MM-dd") })
             Assert.Contains(mark, text);
