@@ -31,7 +31,7 @@ public class ResizeImg
 					canvas.DrawImage(oldImage, new Rectangle(new Point(0,0), newSize));
 					 MemoryStream m = new MemoryStream();
                      newImage.Save(m, System.Drawing.Imaging.ImageFormat.Jpeg);
-                  return   m.GetBuffer();
+                  return   m.ToArray();
 				}
 			}
 		}

@@ -18,7 +18,8 @@ public class TagHelper
         SqlCommand cmd = new SqlCommand();
         cmd.Connection = con;
         con.Open();
-
+        try
+        {
         foreach (string tag in tagss)
         {
             if (tag != "")
@@ -29,7 +30,10 @@ public class TagHelper
                 cmd.Parameters.Clear();
             }
         }
-
+        }
+        finally
+        {
         con.Close();
+        }
     }
 }

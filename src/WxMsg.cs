@@ -66,7 +66,7 @@ public class WxMsg
         string name = ExeScalar(SQL, "@id", ticketID).ToString();
 
         string url = Helper.GetFullUrl("m/Ticket_View.aspx?id=" + ticketID);//需要打开的地址                    
-        string msg1 ="您好，有ID为" +ticketID + "工单已经完成维修。";
+        string msg1 ="您好，有ID为" +ticketID + "工单已经完成维修，详细请点击<a href=\"" + url + "\">查看工单</a>";
 
         WxHelper.SendNotice(name, msg1);
 

@@ -14,6 +14,8 @@ public class AdminTests
         var user = Site.User();
         user.Get("Admin/Doc_Mgr.aspx");
         Assert.EndsWith("deny.aspx", user.Location);
+        user.Get("Admin/preview_setting.aspx?t=set&preview_type=x&kk_url=&officeweb365_id=plain");
+        Assert.DoesNotContain("value=\"plain\"", File.ReadAllText(Files.Web("web.config")));
     }
 
     [Fact]
@@ -41,6 +43,8 @@ public class AdminTests
         Assert.DoesNotContain(b["filename"].ToString(), html);
         s.Click("Admin/Recycle_Mgr.aspx", "btn_restore", F("=hf_ids", a["id"].ToString()));
         Assert.Equal(0, Db.Scalar("select isdelete from edoc_docs where id=" + a["id"]));
+        s.Click("Admin/Recycle_Mgr.aspx", "btn_restore");
+        Assert.Equal(200, (int)s.Last.StatusCode);
         s.Click("Admin/Recycle_Mgr.aspx", "btn_del");
         Assert.Equal(0, Db.Scalar("select count(*) from edoc_docs where isdelete=1"));
     }
@@ -67,7 +71,10 @@ public class AdminTests
         Assert.Matches("公司文档\\(\\d+\\)", s.Get("Admin/Folder_Mgr.aspx"));
         int id = Db.NewFolder("操作", 3), sub = Db.NewFolder("操作子", id);
         string url = "Admin/Folder_Op.aspx?treeid=" + id;
-        Assert.Contains("../edoc/docs.aspx#/财务部/操作/", s.Get(url));
+        string op = s.Get(url);
+        Assert.Contains("../edoc/docs.aspx#/财务部/操作/", op);
+        Site.User().Click(url, "btn_hide", page: op);
+        Assert.Equal(0, Db.Scalar("select isdelete from edoc_folder where id=" + id));
         s.Click(url, "btn_hide");
         Assert.Equal(2, Db.Scalar("select count(*) from edoc_folder where isdelete=1 and path like '.3." + id + ".%'"));
         s.Click(url, "btn_restore");

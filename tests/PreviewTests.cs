@@ -18,6 +18,10 @@ public class PreviewTests
         Assert.Contains("第一版正文", s.Get("edoc/preview.aspx" + Q(doc)));
         s.Click("edoc/UpdateDoc.aspx?id=" + doc["id"] + "&treeid=2", "Button1", null, Tuple.Create("UploadFile", "b.docx", Files.Docx("第二版正文")));
         Assert.Contains("第二版正文", s.Get("edoc/preview.aspx" + Q(doc)));
+        s.Click("edoc/UpdateDoc.aspx?id=" + doc["id"] + "&treeid=2", "Button1", null, Tuple.Create("UploadFile", "c.DOCX", Files.Docx("第三版正文")));
+        Assert.Contains("第三版正文", s.Get("edoc/preview.aspx" + Q(doc)));
+        s.Get("edoc/preview.aspx?guid=x&id=" + doc["id"]);
+        Assert.EndsWith("deny.aspx", s.Location);
 
         string ns = "xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"";
         Func<string, string, string> cell = (r, v) => "<c r=\"" + r + "\"" + (v.StartsWith("s") ? " t=\"s\"><v>" + v.Substring(1) : "><v>" + v) + "</v></c>";
@@ -55,6 +59,8 @@ public class PreviewTests
         string html = s.Get("edoc/PreviewRar.aspx" + Q(zip));
         Assert.True(html.IndexOf(">sub+<") >= 0 || html.IndexOf("> sub+ <") >= 0, html);
         Assert.True(html.IndexOf("sub+") < html.IndexOf("a.txt"));
+        s.Get("edoc/PreviewRar.aspx?guid=x&id=" + zip["id"]);
+        Assert.EndsWith("deny.aspx", s.Location);
         string folder = Regex.Match(html, "Previewrar.aspx\\?path=([^ >\"]+)").Groups[1].Value;
         string sub = s.Get("edoc/Previewrar.aspx?path=" + folder);
         string file = Regex.Match(sub, "GetFile.aspx\\?path=([^ >\"]+)").Groups[1].Value;

@@ -21,6 +21,8 @@ public class UserAreaTests
         var anon = new Site();
         anon.Get("edoc/mydoc.aspx");
         Assert.EndsWith("login.aspx", anon.Location);
+        anon.Click("edoc/mydoc.aspx", null, page: user);
+        Assert.EndsWith("login.aspx", anon.Location);
         Assert.Contains("登录名或密码错误", new Site().Click("login.aspx", "btn_login", F("txt_username", "admin", "txt_password", "wrong")));
     }
 
@@ -80,6 +82,10 @@ public class UserAreaTests
         Assert.Contains("zhangsan", s.Get("Portals/Popup.aspx?type=user"));
         string page = s.Click("Portals/Popup.aspx?type=user", "Search", F("txtAD", "zhang"));
         Assert.Contains("parent.SetUser('zhangsan#')", s.Click("Portals/Popup.aspx?type=user", "btn_add", F("=BhMover1$right", "zhangsan"), page: page));
+        Db.Exe("insert into users_users (username, displayname) values ('o''neil', '奥尼尔')");
+        page = s.Click("Portals/Popup.aspx?type=user", "Search", F("txtAD", "neil"));
+        Db.Exe("delete from users_users where username='o''neil'");
+        Assert.Contains("parent.SetUser('o\\u0027neil#')", s.Click("Portals/Popup.aspx?type=user", "btn_add", F("=BhMover1$right", "o'neil"), page: page));
 
         int top = Db.NewFolder("权限", 0), sub = Db.NewFolder("权限子", top);
         s.Click("edoc/FolderSecrityAdd.aspx?treeid=" + top + "&roletype=0", null, F("rpt_roletype", "user", "txt_user", "zhangsan;", "cb_allowsub", "on", "cb_down", "on", "=__EVENTTARGET", "Add"));
@@ -87,6 +93,9 @@ public class UserAreaTests
         Assert.NotNull(Db.Scalar("select id from edoc_foldersecurity where treeid=" + top + " and name='zhangsan'"));
 
         Assert.Contains("无权访问", Site.User().Get("edoc/FolderSecurity.aspx?treeid=1&roletype=0"));
+        //只有读写权的用户不能给自己加设计权
+        Site.User().Click("edoc/FolderSecrityAdd.aspx?treeid=2&roletype=2", null, F("rpt_roletype", "user", "txt_user", "zhangsan;", "=__EVENTTARGET", "Add"));
+        Assert.Equal(0, Db.Scalar("select count(*) from edoc_foldersecurity where treeid=2 and name='zhangsan' and roletype=2"));
     }
 
     [Fact]
@@ -117,6 +126,12 @@ public class UserAreaTests
         Assert.Equal("1", s.Send("Gallery/Gallery.aspx", merge));
         row = Db.Row("select * from edoc_docs where filename='" + big + "'");
         Assert.Equal("第0块第1块", File.ReadAllText(Files.Web("edoc/" + row["bigfilepath"])));
+
+        //不许的类型、无写权的文件夹：整个文件与合并都不保存
+        Assert.Equal("0", s.Send("Gallery/Gallery.aspx", new MultipartFormDataContent { { new StringContent("2"), "currenttreeid" }, { new ByteArrayContent(Files.Text("x")), "file", "a.aspx" } }));
+        Assert.Equal("0", s.Send("Gallery/Gallery.aspx", new MultipartFormDataContent { { new StringContent("3"), "currenttreeid" }, { new ByteArrayContent(Files.Text("x")), "file", name } }));
+        s.Send("Gallery/Gallery.aspx", new MultipartFormDataContent { { new StringContent("0"), "chunk" }, { new StringContent("1"), "chunks" }, { new StringContent(guid), "guid" }, { new StringContent("upload"), "types" }, { new ByteArrayContent(Files.Text("x")), "file", "b.aspx" } });
+        Assert.Equal("0", s.Send("Gallery/Gallery.aspx", new FormUrlEncodedContent(F("types", "merge", "chunk", "0", "guid", guid, "filename", "b.aspx", "length", "1", "mineType", "text/plain", "treeid", "2"))));
     }
 
     [Fact]
@@ -138,13 +153,14 @@ public class UserAreaTests
         Assert.Equal(sub2, Db.Scalar("select treeid from edoc_docs where filename='" + b + name + "'"));
         Assert.Contains("\"errorcode\":\"1\"", Site.Admin().Upload(1, "top/a.exe", Files.Text("x")).Replace(" ", ""));
         Assert.Contains("\"errorcode\":\"5\"", new Site().Upload(1, "top/b.txt", Files.Text("x")).Replace(" ", ""));
+        Assert.Contains("\"errorcode\":\"6\"", Site.User().Upload(3, "top/c.txt", Files.Text("x")).Replace(" ", ""));
     }
 
     [Fact]
     public void SimpleUpload_SavesTheAttachment()
     {
-        string html = Site.User().Click("SimlpeUploadFile.aspx?cid=7", "Button1", F("TextBox1", "附件"), Tuple.Create("FileUploader", "a.txt", Files.Text("附件内容")));
-        var m = System.Text.RegularExpressions.Regex.Match(html, "AddAttach\\('7','div_\\d+','/(uploads/[^']+)','a.txt'\\)");
+        string html = Site.User().Click("SimlpeUploadFile.aspx?cid=7", "Button1", F("TextBox1", "附件"), Tuple.Create("FileUploader", "it's.txt", Files.Text("附件内容")));
+        var m = System.Text.RegularExpressions.Regex.Match(html, "AddAttach\\('7','div_\\d+','/(uploads/[^']+)','it\\\\u0027s.txt'\\)");
         Assert.True(m.Success, html);
         Assert.Equal("附件内容", File.ReadAllText(Files.Web(m.Groups[1].Value)));
     }
@@ -166,11 +182,17 @@ public class UserAreaTests
             Assert.Contains(mark, text);
         user.Get("edoc/binn.aspx?down=1&id=" + pdf["id"] + "&guid=" + pdf["guid"]);
         Assert.Equal("attachment", user.Last.Content.Headers.ContentDisposition.DispositionType);
+        user.Get("edoc/binn.aspx?id=" + pdf["id"] + "&guid=x");
+        Assert.EndsWith("deny.aspx", user.Location);
 
         DataRow secret = Site.Admin().UploadDoc(3, Uniq(".txt"), Files.Text("秘密"));
         user.Get("edoc/binn.aspx?id=" + secret["id"] + "&guid=" + secret["guid"]);
         Assert.EndsWith("deny.aspx", user.Location);
         Assert.Equal("秘密", Site.Admin().Get("edoc/binn.aspx?id=" + secret["id"] + "&guid=" + secret["guid"]));
+        //无读权的文件夹里文档的历史版本
+        Db.Exe("insert into docs_logs (docid, filename, ext, length, contenttype, docs, guid, isbigfile) select id, filename, ext, length, contenttype, docs, guid, 0 from edoc_docs where id=" + secret["id"]);
+        user.Get("edoc/binn.aspx?table=docs_logs&id=" + Db.Scalar("select max(id) from docs_logs") + "&guid=" + secret["guid"]);
+        Assert.EndsWith("deny.aspx", user.Location);
     }
 
     [Fact]
@@ -195,18 +217,21 @@ public class UserAreaTests
             s.Click("edoc/UpdateDoc.aspx?id=" + doc["id"] + "&treeid=2", "Button1", F("cb_genhis", "on"), Tuple.Create("UploadFile", big, Files.Text(version)));
         Assert.Equal("丙版", s.Get("edoc/binn.aspx?id=" + doc["id"] + "&guid=" + doc["guid"]));
         DataTable logs = Db.Table("select id from docs_logs where docid=" + doc["id"] + " order by id");
-        Assert.Equal("甲版", s.Get("edoc/binn.aspx?table=docs_logs&down=1&id=" + logs.Rows[0]["id"]));
-        Assert.Equal("乙版", s.Get("edoc/binn.aspx?table=docs_logs&down=1&id=" + logs.Rows[1]["id"]));
+        Assert.Equal("甲版", s.Get("edoc/binn.aspx?table=docs_logs&down=1&guid=" + doc["guid"] + "&id=" + logs.Rows[0]["id"]));
+        Assert.Equal("乙版", s.Get("edoc/binn.aspx?table=docs_logs&down=1&guid=" + doc["guid"] + "&id=" + logs.Rows[1]["id"]));
     }
 
     [Fact]
     public void Rename_KeepsTheExtensionOfFilesAndRenamesFolders()
     {
         var s = Site.Admin();
-        DataRow doc = s.UploadDoc(2, Uniq(".txt"), Files.Text("x"));
-        string name = Uniq("");
-        s.Click("edoc/rename.aspx?id=" + doc["id"] + "&isfolder=0&treeid=2", "btn_ok", F("txt_newname", name));
-        Assert.Equal(name + ".txt", Db.Scalar("select filename from edoc_docs where id=" + doc["id"]));
+        DataRow doc = s.UploadDoc(2, Uniq(".b.txt"), Files.Text("x"));
+        string url = "edoc/rename.aspx?id=" + doc["id"] + "&isfolder=0&treeid=2";
+        Assert.Contains("value=\"" + doc["filename"].ToString().Replace(".txt", "\""), s.Get(url));
+        Assert.Contains("'It\\u0027s','txt'", s.Click(url, "btn_ok", F("txt_newname", "It's")));
+        Assert.Equal("It's.txt", Db.Scalar("select filename from edoc_docs where id=" + doc["id"]));
+        s.Get("edoc/rename.aspx?isfolder=0&treeid=2&id=" + s.UploadDoc(2, Uniq(""), Files.Text("x"))["id"]);
+        Assert.Equal(200, (int)s.Last.StatusCode);
         int id = Db.NewFolder("改名前", 3);
         s.Click("edoc/rename.aspx?id=" + id + "&isfolder=1&treeid=" + id, "btn_ok", F("txt_newname", "改名后"));
         Assert.Equal("改名后", Db.Scalar("select foldername from edoc_folder where id=" + id));

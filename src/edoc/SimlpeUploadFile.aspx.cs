@@ -52,7 +52,7 @@ public class SimlpeUploadFile : System.Web.UI.Page
         string radioid = "r_" + time;
         string cid = Request.QueryString["cid"];
 
-        str = "window.opener.AddAttach('" + cid + "','" + divid + "','" + webPath + "','" + fileName + "'); self.close();";
+        str = "window.opener.AddAttach('" + HttpUtility.JavaScriptStringEncode(cid) + "','" + divid + "','" + webPath + "','" + HttpUtility.JavaScriptStringEncode(fileName) + "'); self.close();";
         this.Page.RegisterStartupScript("uploads", "<script>" + str + "</script>");
 
     }

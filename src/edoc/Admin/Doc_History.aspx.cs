@@ -95,7 +95,7 @@ on docs_logs.docid=edoc_docs.id where 1=1";
             dt = dt.AddDays(-90);
 
 
-            DBHelper.Instance.ExeNonquery(sql + dt +"' ");
+            DBHelper.Instance.ExeNonquery(sql + dt.ToString("s") +"' ");
             Bind();
         }
 

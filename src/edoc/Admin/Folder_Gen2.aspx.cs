@@ -94,17 +94,24 @@ namespace edoc.Admin
                 myCommand = new SqlCommand();
                 myCommand.Connection = myConnection;
                 myConnection.Open();
+                try
+                {
                 foreach (DataRow r in ds.Tables[0].Rows)
                 {
                     myCommand.CommandText = "select docs,length,filename from edoc_docs where id=" + r["id"]?.ToString();
 
 
-                    SqlDataReader read = myCommand.ExecuteReader();
+                    int filelen;
+                    byte[] filebyte;
+                    string filename;
+                    using (SqlDataReader read = myCommand.ExecuteReader())
+                    {
                     read.Read();
-                    int filelen = int.Parse(read["length"].ToString());
-                    byte[] filebyte = (byte[])read["docs"];
-                    string filename = read["filename"].ToString();
+                    filelen = int.Parse(read["length"].ToString());
+                    filebyte = (byte[])read["docs"];
+                    filename = read["filename"].ToString();
                     read.Close();
+                    }
 
                     string newfilepath = path + "//" + filename;
 
@@ -113,15 +120,21 @@ namespace edoc.Admin
                         newfilepath = path + "//" + Guid.NewGuid().ToString() + filename;
                     }
 
-                    FileStream f = new FileStream(Server.MapPath(newfilepath), FileMode.OpenOrCreate, FileAccess.Write);
+                    using (FileStream f = new FileStream(Server.MapPath(newfilepath), FileMode.OpenOrCreate, FileAccess.Write))
+                    {
                     long filesize = filebyte.Length;
                     for (long i = 0; i < filesize; i++)
                     {
                         f.WriteByte(filebyte[i]);
                     }
                     f.Close();
+                    }
                 }
+                }
+                finally
+                {
                 myConnection.Close();
+                }
                     
                 CreateTreeViewRecursive(tn.ChildNodes, dataSource, int.Parse(tn.ToolTip), valueText);
 

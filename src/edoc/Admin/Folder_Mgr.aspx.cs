@@ -27,6 +27,8 @@ namespace edoc.Admin
             myCommand.Connection = myConnection;
             myConnection.Open();
             myCommand.CommandTimeout = 300;
+            try
+            {
             foreach (DataRow row in dt.Rows)
             {
                 string path = row["path"].ToString();
@@ -37,7 +39,11 @@ namespace edoc.Admin
 
                 row["foldername"] = row["foldername"]?.ToString() + "(" + c + ")";
             }
+            }
+            finally
+            {
             myConnection.Close();
+            }
             CreateTreeViewRecursive(TreeView1, dt, 0, "folder_op.aspx", 1);
         }
         public static void CreateTreeViewRecursive(TreeView tv, DataTable dataSource,int parentid, string url,int level)

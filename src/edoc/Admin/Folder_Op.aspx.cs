@@ -22,17 +22,17 @@ namespace edoc.Admin
         protected void Page_Load(object sender, EventArgs e)
         {
             treeid = Request.QueryString["treeid"];
+            if (!Role2.IsAdmin)
+            {
+                Response.Redirect("../deny.aspx");
+            }
             if (!Page.IsPostBack)
             {
-                if (!Role2.IsAdmin)
-                {
-                    Response.Redirect("../deny.aspx");
-                }
 
                 lbl_folder.Text = DBHelper.Instance.ExeScalar("select foldername from edoc_folder  where id=" + int.Parse(treeid))?.ToString() ?? "";
                 string path = DBHelper.Instance.ExeScalar("SELECT path from edoc_folder where id=" + int.Parse(treeid))?.ToString() ?? "";
                 path = path.Replace(".", ",");
-                string sql = "SELECT foldername from edoc_folder where id in (-1"+ path + "-1)";
+                string sql = "SELECT foldername from edoc_folder where id in (-1"+ path + "-1) order by len(path)";
                 DataSet ds = DBHelper.Instance.ExeDataSet(sql);
              
                a_link.NavigateUrl = "../edoc/docs.aspx#/";

@@ -79,7 +79,7 @@ namespace edoc.Admin
                 }
             }
             ids = string.Join(",", idList);
-            sql = " update    edoc_docs set isdelete=0  where     id in (" + ids + ")  ";
+            if (ids != "") sql = " update    edoc_docs set isdelete=0  where     id in (" + ids + ")  ";
             if (sql != "")
             {
                 DBHelper.Instance.ExeNonquery(sql);

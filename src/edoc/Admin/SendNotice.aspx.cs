@@ -83,7 +83,7 @@ namespace edoc.admin
                 {
                     if (row2["treeid"].ToString() == treeid)
                     {
-                        list += "<a href=\"$url$\" target=_blank>" + row2["filename"]?.ToString() + "</a> <br> ";
+                        list += "<a href=\"$url$\" target=_blank>" + HttpUtility.HtmlEncode(row2["filename"]?.ToString()) + "</a> <br> ";
                         docindex++;
                     }
                 }
@@ -197,7 +197,9 @@ namespace edoc.admin
             try
             {
                 mailto = emaillist.Replace(";", ",");
-                SmtpClient client = new SmtpClient();
+                using (SmtpClient client = new SmtpClient())
+                using (MailMessage message = new MailMessage())
+                {
                 client.Host = smtp;
                 if (!isssl || port != 465)
                 {
@@ -207,7 +209,6 @@ namespace edoc.admin
                 client.UseDefaultCredentials = false;
                 client.Credentials = new NetworkCredential(username, password);
 
-                MailMessage message = new MailMessage();
                 message.From = new MailAddress(mail, friendlyname);
                 message.Bcc.Add(mailto);
                 message.Subject = title;
@@ -215,6 +216,7 @@ namespace edoc.admin
                 message.Body = content;
                 client.Send(message);
                 return true;
+                }
             }
             catch (Exception)
             {

@@ -16,6 +16,10 @@ namespace edoc.Admin
         {
             if (Request["t"] == "set")
             {
+                if (!Role2.IsAdmin)
+                {
+                    Response.Redirect("../deny.aspx");
+                }
                 Helper.UpdateWebconfig("preview_type", Request["preview_type"]);
                 Helper.UpdateWebconfig("kk_url", Server.UrlDecode(Request["kk_url"]));
                 Helper.UpdateWebconfig("officeweb365_id", Server.UrlDecode(Request["officeweb365_id"]));

@@ -43,14 +43,18 @@ namespace Gallery.Gallery
                         {
                             System.IO.Directory.CreateDirectory(curr);
                         } 
-                       System.IO.FileStream fs = new System.IO.FileStream(toSaveFileName, System.IO.FileMode.Append,
+                       System.IO.FileStream fs = new System.IO.FileStream(toSaveFileName, System.IO.FileMode.Create,
                         System.IO.FileAccess.Write);
                     System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs);
                     System.Web.HttpPostedFile filedata = Request.Files[0];
                     System.IO.Stream stream = filedata.InputStream;
                     System.IO.BinaryReader br = new System.IO.BinaryReader(stream);
+                    try
+                    {
                     bw.Write(br.ReadBytes((Int32)stream.Length));
-
+                    }
+                    finally
+                    {
                     br.Close();
                     stream.Close();
                     bw.Close();
@@ -60,6 +64,7 @@ namespace Gallery.Gallery
                     stream.Dispose();
                     bw.Dispose();
                     fs.Dispose();
+                    }
                         string ext = System.IO.Path.GetExtension(filedata.FileName);
                         if (ext == "") ext = ".mp4";
 
@@ -97,6 +102,13 @@ namespace Gallery.Gallery
                             return;
                         }
                         string fileExtendName = System.IO.Path.GetExtension(Request["fileName"]);
+                        string allow_ext = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
+                        if (!allow_ext.Contains(fileExtendName.ToLower()) || !new PageSecurity(int.Parse(Request["treeid"])).MayWriteTree)
+                        {
+                            System.IO.Directory.Delete(filePath, true);
+                            HttpContext.Current.Response.Write("0");
+                            return;
+                        }
                         string[] files = System.IO.Directory.GetFiles(filePath);
                         string tmpGuid = System.Guid.NewGuid().ToString("N") + fileExtendName;
                         attachPath = webpath + tmpGuid;
@@ -157,8 +169,14 @@ namespace Gallery.Gallery
                         myCommand.Parameters.AddWithValue("@bigfilepath", attachPath);
 
                         myConnection.Open();
+                        try
+                        {
                         object id2 = myCommand.ExecuteScalar();
+                        }
+                        finally
+                        {
                         myConnection.Close();
+                        }
                         #endregion
                         HttpContext.Current.Response.Write("1");    
                     }
@@ -201,6 +219,12 @@ namespace Gallery.Gallery
                 System.IO.Directory.CreateDirectory(Server.MapPath(path));
 
             string fileExt = System.IO.Path.GetExtension(f.FileName).ToLower();
+            string allow_ext = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
+            if (!allow_ext.Contains(fileExt) || !new PageSecurity(int.Parse(Request["currenttreeid"])).MayWriteTree)
+            {
+                HttpContext.Current.Response.Write("0");
+                return;
+            }
 
             string filename = System.IO.Path.GetFileName(f.FileName).Replace("&", "").Replace("#", "").Replace("'", "").Trim();
             int length = f.ContentLength;
@@ -250,8 +274,14 @@ namespace Gallery.Gallery
             myCommand.Parameters.AddWithValue("@bigfilepath", filepath);
 
             myConnection.Open();
+            try
+            {
             object id = myCommand.ExecuteScalar();
+            }
+            finally
+            {
             myConnection.Close();
+            }
       
             HttpContext.Current.Response.Write("1");    
   

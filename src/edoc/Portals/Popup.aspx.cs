@@ -48,7 +48,7 @@ namespace Portal.Portals
             }
             string sql = "";
            
-            sql = "<script>parent.SetUser('" + items + "'); var index = parent.layer.getFrameIndex(window.name);parent.layer.close(index);</script>";
+            sql = "<script>parent.SetUser('" + HttpUtility.JavaScriptStringEncode(items) + "'); var index = parent.layer.getFrameIndex(window.name);parent.layer.close(index);</script>";
                
             this.Page.RegisterStartupScript("returnvalue", sql);
         }

@@ -39,7 +39,7 @@ namespace edoc.edoc
                 string sql = "  delete  from docs_logs  where createdate<'";
                 DateTime dt = DateTime.Now;
                 dt = dt.AddDays(-int.Parse(this.txt_day.Text));
-                DBHelper.Instance.ExeNonquery(sql + dt.ToString() + "' ");
+                DBHelper.Instance.ExeNonquery(sql + dt.ToString("s") + "' ");
 
             }
             if (this.cb_temp.Checked)
@@ -88,20 +88,21 @@ namespace edoc.edoc
             string sql2 = " select sum (length)/1000000   from docs_logs  where createdate<'";//浏览记录
             DateTime dt = DateTime.Now;
             dt = dt.AddDays(-int.Parse(this.txt_day.Text));
-            sql2 = sql2 + dt.ToString() + "' ";
+            sql2 = sql2 + dt.ToString("s") + "' ";
             DataSet ds = DBHelper.Instance.ExeDataSet(sql1 + " ; " + sql2);
             try
             {
                 lbl_size1.Text = float.Parse(ds.Tables[0].Rows[0][0].ToString()).ToString("0.0");
 
             }
-            catch { }
+            catch { lbl_size1.Text = "0.0"; }
             try
             {
                 lbl_size2.Text = float.Parse(ds.Tables[1].Rows[0][0].ToString()).ToString("0.0");
             }
             catch
             {
+                lbl_size2.Text = "0.0";
             }
         }
     }

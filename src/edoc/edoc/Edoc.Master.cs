@@ -18,22 +18,20 @@ namespace edoc.edoc
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            #region Security Section
+
+            if (UserHelper.GetUserId <= 0)
+            {
+                this.Response.Redirect("../login.aspx");
+            }
+
+            #endregion Security Section
+
             if (!this.Page.IsPostBack)
             {
                 CopyRight.Check(this.Page);
 
-                #region Security Section
-
-                if (UserHelper.GetUserId <= 0)
-                {
-                    this.Response.Redirect("../login.aspx");
-                }
-
-                
-
                 lt_name.Text = UserHelper.GetUserName;
-
-                #endregion Security Section
 
                 
                 //检查是否有管理权限

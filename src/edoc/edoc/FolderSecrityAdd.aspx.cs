@@ -41,6 +41,11 @@ namespace edoc.edoc
             string sqlstr = "";
 
             int treeid = int.Parse(Request.QueryString["treeid"]);
+            if (!new PageSecurity(treeid).MayDesignTree)
+            {
+                Helper.Result(this, "无权访问", "../deny.aspx");
+                return;
+            }
             string roletype = Request.QueryString["roletype"];
             string sectype = Request.QueryString["sectype"] ?? "";
 

@@ -38,7 +38,7 @@ namespace edoc.edoc
                 if (roletype != null)
                 {
                      hl_addright.Visible = true;
-                    string url = "foldersecrityadd.aspx?treeid=" + treeid + "&roletype=" + Request.QueryString["roletype"];
+                    string url = "foldersecrityadd.aspx?treeid=" + treeid + "&roletype=" + HttpUtility.UrlEncode(Request.QueryString["roletype"]);
                     hl_addright.NavigateUrl = "#";
                     hl_addright.Attributes.Add("onclick", "Pop('" + url + "', 700,550,'添加权限'); return false;");
                   

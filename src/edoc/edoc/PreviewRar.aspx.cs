@@ -26,8 +26,12 @@ namespace edoc.edoc
             {
                 //解压文件
                 string id = Request.QueryString["id"];
-                string guid = Request.QueryString["guid"];
-
+                string guid = Request.QueryString["guid"] ?? "";
+                if (!guid.Equals(DBHelper.Instance.ExeScalar(" select guid from edoc_docs where id=" + int.Parse(id)) + "", StringComparison.OrdinalIgnoreCase))
+                {
+                    Response.Redirect("../deny.aspx");
+                    return;
+                }
 
                 string sql = " select ext from edoc_docs where id=" + int.Parse(id) + "";
 
@@ -47,10 +51,13 @@ namespace edoc.edoc
                 //如果服务器文件不存在
                 if (!File.Exists(fullservertemppath))
                 {
-                    SqlDataReader rd = DBHelper.Instance.ExeDataReader(" select contenttype, length, docs from edoc_docs where id=" + int.Parse(id) + "");
+                    Byte[] docs;
+                    using (SqlDataReader rd = DBHelper.Instance.ExeDataReader(" select contenttype, length, docs from edoc_docs where id=" + int.Parse(id) + ""))
+                    {
                     rd.Read();
-                    Byte[] docs = (Byte[])rd["docs"];
+                    docs = (Byte[])rd["docs"];
                     rd.Close();
+                    }
                     FileStream fs = new FileStream(fullservertemppath, FileMode.OpenOrCreate, FileAccess.Write);
                     long dataLength = docs.Length;
                     for (long i = 0; i < dataLength; i++)

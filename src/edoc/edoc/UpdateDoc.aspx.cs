@@ -105,7 +105,7 @@ namespace edoc.edoc
                         DBHelper.Instance.ExeNonquery(sqlall, parms);
                     }
                         string savetemppath = "../temp/" + id.ToString() + "-" + this.ViewState["guid"];
-                        string fulltemppath = savetemppath + extension;
+                        string fulltemppath = savetemppath + extension.ToLower();
                         string fullservertemppath = Server.MapPath(savetemppath);
                         string fullservertemppath2 = Server.MapPath(fulltemppath);
 
@@ -209,8 +209,14 @@ namespace edoc.edoc
             cmd.Parameters.AddWithValue("@id", id);
 
             conn.Open();
+            try
+            {
             cmd.ExecuteNonQuery();
+            }
+            finally
+            {
             conn.Close();
+            }
         }
     }
 }

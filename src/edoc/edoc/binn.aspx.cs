@@ -28,9 +28,9 @@ namespace edoc.edoc
             }
 
             Response.ClearContent();
-            if (string.IsNullOrEmpty(table))
+            if (table == "" || table == "docs_logs")
             {
-                 string treeid = DBHelper.Instance.ExeScalar(" select treeid from edoc_docs where id="+id.ToString()).ToString() ;
+                 string treeid = (DBHelper.Instance.ExeScalar(" select treeid from edoc_docs where id=" + (table == "" ? id.ToString() : "(select docid from docs_logs where id=" + id.ToString() + ")")) ?? "0").ToString() ;
 
 
                 PageSecurity ps = new PageSecurity(int.Parse(treeid));
@@ -41,6 +41,11 @@ namespace edoc.edoc
                     return;
                 }
 
+            }
+            else
+            {
+                Response.Redirect("../deny.aspx");
+                return;
             }
             if (Request.QueryString["down"]=="1")
             {
@@ -63,11 +68,16 @@ namespace edoc.edoc
 
             if (table !="")
             {
-                sql = " select * from " + table + " where id=" + id.ToString();
+                sql = " select * from " + table + " where id=" + id.ToString() + " and guid='" + guid.Replace("'", "''") + "'";
             }
 
             SqlDataReader sqlRd = DBHelper.Instance.ExeDataReader(sql);
-            sqlRd.Read();
+            if (!sqlRd.Read())
+            {
+                sqlRd.Close();
+                Response.Redirect("../deny.aspx");
+                return;
+            }
             //如果大文件，直接从目录中读取
           
             if (sqlRd["isbigfile"].ToString()=="1")
@@ -81,13 +91,16 @@ namespace edoc.edoc
                     {
                         string filepath_temp = filepath;
                         string prefix = "application/pdf";
-                        System.IO.FileStream fs_temp = new System.IO.FileStream(HttpContext.Current.Server.MapPath(filepath), System.IO.FileMode.Open);
+                        byte[] data_temp;
+                        using (System.IO.FileStream fs_temp = new System.IO.FileStream(HttpContext.Current.Server.MapPath(filepath), System.IO.FileMode.Open))
+                        {
                         long len_temp = fs_temp.Length;
-                        byte[] data_temp = new byte[len_temp];
+                        data_temp = new byte[len_temp];
                         fs_temp.Read(data_temp, 0, Convert.ToInt32(len_temp));
                         fs_temp.Close();
+                        }
                         string waterMark = UserHelper.GetUserName;
-                        string path_temp = AddPdfMark(waterMark, filepath_temp, prefix, uint.Parse(len_temp.ToString()), data_temp, waterMark);
+                        string path_temp = AddPdfMark(waterMark, filepath_temp, prefix, (uint)data_temp.Length, data_temp, waterMark);
                         if (isOpenInBroswer==true)
                         {
                             Response.Redirect(path_temp);
@@ -104,11 +117,14 @@ namespace edoc.edoc
                     }
 
                 }
-                System.IO.FileStream fs = new System.IO.FileStream(HttpContext.Current.Server.MapPath(filepath), System.IO.FileMode.Open);
+                byte[] data_byte;
+                using (System.IO.FileStream fs = new System.IO.FileStream(HttpContext.Current.Server.MapPath(filepath), System.IO.FileMode.Open))
+                {
                 long len = fs.Length;
-                byte[] data_byte = new byte[len];
+                data_byte = new byte[len];
                 fs.Read(data_byte, 0, Convert.ToInt32(len));
                 fs.Close();
+                }
                 HttpContext.Current.Response.AddHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(System.Text.Encoding.UTF8.GetBytes(filename)));
                 HttpContext.Current.Response.BinaryWrite(data_byte);
                 HttpContext.Current.Response.End();
@@ -172,6 +188,8 @@ namespace edoc.edoc
             PdfReader pdf = new PdfReader(data);
             string path = "water/" + System.Guid.NewGuid().ToString() + ".pdf";
             System.IO.FileStream fs_new = new System.IO.FileStream(HttpContext.Current.Server.MapPath(path), System.IO.FileMode.Create, System.IO.FileAccess.Write);
+            try
+            {
             PdfStamper stamp = new PdfStamper(pdf, fs_new);
 
             int j = stamp.Reader.NumberOfPages;
@@ -197,9 +215,12 @@ namespace edoc.edoc
             }
             stamp.Close();
             pdf.Close();
-
+            }
+            finally
+            {
             fs_new.Close();
             fs_new.Dispose();
+            }
             return path;
         }
     }

@@ -177,10 +177,10 @@ namespace edoc.edoc
 
             }
 
-            string strPathOld2 = DBHelper.Instance.ExeScalar("select path from v_folder where id=" + treeid.ToString()).ToString();
+            string strPathOld2 = (DBHelper.Instance.ExeScalar("select path from v_folder where id=" + treeid.ToString()) ?? "").ToString();
             if (ddl_parentname.SelectedItem.Value != "0")
             {
-                strPathNew = DBHelper.Instance.ExeScalar("select path from v_folder where id=" + ddl_parentname.SelectedItem.Value).ToString();
+                strPathNew = (DBHelper.Instance.ExeScalar("select path from v_folder where id=" + ddl_parentname.SelectedItem.Value) ?? "").ToString();
             }
             else
             {

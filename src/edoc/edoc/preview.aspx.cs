@@ -25,11 +25,16 @@ namespace edoc.edoc
                 System.IO.Directory.CreateDirectory(Server.MapPath("~/temp"));
             }
             string id = Request.QueryString["id"];
-            string guid = Request.QueryString["guid"];
+            string guid = Request.QueryString["guid"] ?? "";
             //判断长度
-            if (guid.Length > 50) guid = guid.Substring(0, 49);
+            if (guid.Length > 50) guid = guid.Substring(0, 50);
             SqlDataReader sqlRd = DBHelper.Instance.ExeDataReader(" select  guid, isbigfile,bigfilepath, ext from edoc_docs where id=" + int.Parse(id).ToString());
-            sqlRd.Read();
+            if (!sqlRd.Read() || !string.Equals(sqlRd["guid"].ToString(), guid, StringComparison.OrdinalIgnoreCase))
+            {
+                sqlRd.Close();
+                Response.Redirect("../deny.aspx");
+                return;
+            }
             string temp_ext = sqlRd["ext"].ToString().ToLower();//文件扩展名
             string big = sqlRd["isbigfile"].ToString();
             string bigfilepath= sqlRd["bigfilepath"].ToString();
@@ -53,18 +58,23 @@ namespace edoc.edoc
             {
                 if (big != "1")
                 {
-                    SqlDataReader sqlRd1 = DBHelper.Instance.ExeDataReader(" select contenttype, length, docs , ext from edoc_docs where id=" + int.Parse(id).ToString());
+                    byte[] fileData;
+                    using (SqlDataReader sqlRd1 = DBHelper.Instance.ExeDataReader(" select contenttype, length, docs , ext from edoc_docs where id=" + int.Parse(id).ToString()))
+                    {
                     sqlRd1.Read();
-                    byte[] fileData = (byte[])sqlRd1["docs"];
+                    fileData = (byte[])sqlRd1["docs"];
                     sqlRd1.Close();
+                    }
                     System.IO.FileStream fs;
-                    fs = new System.IO.FileStream(absPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+                    using (fs = new System.IO.FileStream(absPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
+                    {
                     long len1 = fileData.Length;
                     for (long i = 0; i < len1; i++)
                     {
                         fs.WriteByte(fileData[i]);
                     }
                     fs.Close();
+                    }
                 }
 
             }

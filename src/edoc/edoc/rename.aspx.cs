@@ -35,8 +35,9 @@ namespace edoc.edoc
                     
                     sql = "select filename from edoc_docs where id=" + id;
                  string filename=   DBHelper.Instance.ExeScalar(sql)+"";
-                 txt_oldname.Text = filename.Split('.')[0];
-                 hf_ext.Value = filename.Split('.')[1];
+                 int dot = filename.LastIndexOf('.');
+                 txt_oldname.Text = dot < 0 ? filename : filename.Substring(0, dot);
+                 hf_ext.Value = dot < 0 ? "" : filename.Substring(dot + 1);
                     
                 }
                 else {
@@ -65,7 +66,7 @@ namespace edoc.edoc
                 DBHelper.Instance.ExeNonquery(" update edoc_folder set foldername=@name where id="+id, parms); 
             }
 
-            this.Page.RegisterClientScriptBlock("close", "<script> parent.rename('" + id + "','" + (isfile?"0":"1") + "','" + txt_newname.Text + "','"+hf_ext.Value+"');  parent.layer.closeAll(); </script>");
+            this.Page.RegisterClientScriptBlock("close", "<script> parent.rename('" + id + "','" + (isfile?"0":"1") + "','" + HttpUtility.JavaScriptStringEncode(txt_newname.Text) + "','"+HttpUtility.JavaScriptStringEncode(hf_ext.Value)+"');  parent.layer.closeAll(); </script>");
         }
     }
 }

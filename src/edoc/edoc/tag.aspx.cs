@@ -19,10 +19,12 @@ namespace edoc.edoc
             id = int.Parse(Request["id"]);  
             if(!this.Page.IsPostBack)
             {
-               SqlDataReader rd = DBHelper.Instance.ExeDataReader(" select tag,note from edoc_docs where id=" + id);
+               using (SqlDataReader rd = DBHelper.Instance.ExeDataReader(" select tag,note from edoc_docs where id=" + id))
+               {
                rd.Read();
                txt_tag.Text = rd["tag"].ToString();
                txt_note.Text = rd["note"].ToString();
+               }
 
             }
 

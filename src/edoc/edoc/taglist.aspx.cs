@@ -14,7 +14,7 @@ namespace edoc.edoc
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            lt_tag.Text = Server.UrlDecode(Request.QueryString["tagname"]);
+            lt_tag.Text = HttpUtility.HtmlEncode(Server.UrlDecode(Request.QueryString["tagname"]));
 
 
         }

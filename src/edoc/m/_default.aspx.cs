@@ -228,7 +228,7 @@ select  id, foldername      FROM  [edoc_folder] where isdelete=0 and parentid=" 
 
         public string GetPreview(object ext, object id, object guid, object treeid, object filename)
         {
-            string href = "<a class=preview href=../edoc/{0}?id=" + id + "&guid=" + guid + "&treeid=" + treeid + " target=_blank>" + filename + "</a>";
+            string href = "<a class=preview href=../edoc/{0}?id=" + id + "&guid=" + guid + "&treeid=" + treeid + " target=_blank>" + HttpUtility.HtmlEncode(filename + "") + "</a>";
             string href2 = "preview.aspx";
             return string.Format(href, href2);
         }

@@ -38,6 +38,11 @@ namespace purchase.purchase
                 int len = path.IndexOf("/");
                 path = path.Substring(len + 1) + "/";
                 DataRow[] dr = dt.Select("path='" + path.Replace("'", "''") + "'");
+                if (dr.Length == 0)
+                {
+                    HttpContext.Current.Response.Write("{ 'errorcode':'16','errtext':'文件夹不存在'    }".Replace("'", "\""));
+                    return;
+                }
                 treeid = int.Parse(dr[0]["id"].ToString());
 
             }
@@ -63,6 +68,12 @@ namespace purchase.purchase
                 HttpContext.Current.Response.Write(r.Replace("'", "\""));
                 return;
 
+            }
+            if (!new PageSecurity(treeid).MayWriteTree)
+            {
+                string r = "{ 'errorcode':'6','errtext':'无权上传到此文件夹'    }";
+                HttpContext.Current.Response.Write(r.Replace("'", "\""));
+                return;
             }
 
 
@@ -113,8 +124,15 @@ namespace purchase.purchase
                 myCommand.Parameters.AddWithValue("@treeid", treeid);
 
                 myConnection.Open();
-                object id = myCommand.ExecuteScalar();
-                myConnection.Close();
+                object id;
+                try
+                {
+                    id = myCommand.ExecuteScalar();
+                }
+                finally
+                {
+                    myConnection.Close();
+                }
 
                 string r1 = "{ 'errorcode':'0','errtext':'','filename':'" + filename + "','size':'" + size + 
                     " KB','date':'" + updatetime +	"','id':'" + id+"', 'guid':'"+guid+"', 'treeid':'" + treeid.ToString() +
@@ -153,6 +171,8 @@ namespace purchase.purchase
                 cmd2.Connection = con2;
                 con2.Open();
                string  path2 = "";
+                try
+                {
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     sql = @" 
@@ -169,7 +189,11 @@ namespace purchase.purchase
                     ary.Add(path2);
 
                 }
+                }
+                finally
+                {
                 con2.Close();
+                }
 
                 dt = ds.Tables[0];
                 int count = ary.Count;
