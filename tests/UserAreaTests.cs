@@ -90,6 +90,8 @@ public class UserAreaTests
         int top = Db.NewFolder("权限", 0), sub = Db.NewFolder("权限子", top);
         s.Click("edoc/FolderSecrityAdd.aspx?treeid=" + top + "&roletype=0", null, F("rpt_roletype", "user", "txt_user", "zhangsan;", "cb_allowsub", "on", "cb_down", "on", "=__EVENTTARGET", "Add"));
         Assert.Equal("download", Db.Scalar("select sectype from edoc_foldersecurity where treeid=" + sub + " and name='zhangsan' and roletype=0"));
+        string url = "edoc/FolderSecurity.aspx?treeid=" + top;
+        Site.User().Click(url, null, F("=__EVENTTARGET", "GridView1", "=__EVENTARGUMENT", "Delete$0"), page: s.Get(url));
         Assert.NotNull(Db.Scalar("select id from edoc_foldersecurity where treeid=" + top + " and name='zhangsan'"));
 
         Assert.Contains("无权访问", Site.User().Get("edoc/FolderSecurity.aspx?treeid=1&roletype=0"));
@@ -208,6 +210,9 @@ public class UserAreaTests
         Assert.Equal("第二版", System.Text.Encoding.UTF8.GetString((byte[])now["docs"]));
         Assert.Equal("第一版", System.Text.Encoding.UTF8.GetString((byte[])Db.Scalar("select docs from docs_logs where docid=" + doc["id"])));
         Assert.Contains(doc["filename"].ToString(), s.Get("edoc/doc_viewlog.aspx?id=" + doc["id"]));
+        DataRow secret = Site.Admin().UploadDoc(3, Uniq(".txt"), Files.Text("秘密"));
+        s.Click("edoc/UpdateDoc.aspx?id=" + secret["id"] + "&treeid=3", "Button1", null, Tuple.Create("UploadFile", "new.txt", Files.Text("改")));
+        Assert.Equal("秘密", System.Text.Encoding.UTF8.GetString((byte[])Db.Scalar("select docs from edoc_docs where id=" + secret["id"])));
 
         //上传页存于磁盘的文件：两次更新后给出最新版，每个历史版本给出它自己的内容
         string big = Uniq(".txt");

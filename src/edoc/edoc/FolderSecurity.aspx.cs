@@ -53,6 +53,10 @@ namespace edoc.edoc
             }
             if (this.Page.IsPostBack)
             {
+                if (!new PageSecurity(int.Parse(treeid)).MayDesignTree)
+                {
+                    Response.Redirect("../deny.aspx");
+                }
                 Helper.Refresh("Sec_" + Request.QueryString["treeid"] + "_");
                 Cache.Remove("edoc_foldersecurity");
             }

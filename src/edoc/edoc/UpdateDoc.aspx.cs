@@ -76,6 +76,11 @@ namespace edoc.edoc
         }
         protected void Button1_Click(object sender, EventArgs e)
         {
+            if (!new PageSecurity(treeid).MayWriteTree)
+            {
+                Helper.Result(this, "无权更新");
+                return;
+            }
            
          
             HttpFileCollection uploadFiles = System.Web.HttpContext.Current.Request.Files;
