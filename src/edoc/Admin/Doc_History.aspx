@@ -32,8 +32,8 @@
         <ItemTemplate>
             <tr>
                 <td><input type="checkbox" name="hf_ids" value="<%# Eval("id") %>" /></td>
-                <td><%# Eval("filename") %></td>
-                <td><%# Eval("ofilename") %></td>
+                <td><%# HttpUtility.HtmlEncode(Eval("filename")) %></td>
+                <td><%# HttpUtility.HtmlEncode(Eval("ofilename")) %></td>
                 <td><%# Eval("createdate", "{0:yyyy-MM-dd HH:mm}") %></td>
                 <td><a href="../edoc/binn.aspx?id=<%# Eval("id") %>&table=docs_logs&guid=<%# Eval("guid") %>" target="_blank">下载</a></td>
             </tr>

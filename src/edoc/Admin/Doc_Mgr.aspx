@@ -34,7 +34,7 @@
         <ItemTemplate>
             <tr>
                 <td><input type="checkbox" name="hf_ids" value="<%# Eval("id") %>" /></td>
-                <td><a href="../edoc/binn.aspx?id=<%# Eval("id") %>&guid=<%# Eval("guid") %>" target="_blank"><%# Eval("filename") %></a></td>
+                <td><a href="../edoc/binn.aspx?id=<%# Eval("id") %>&guid=<%# Eval("guid") %>" target="_blank"><%# HttpUtility.HtmlEncode(Eval("filename")) %></a></td>
                 <td><%# Eval("foldername") %></td>
                 <td><%# Eval("username") %></td>
                 <td><%# Eval("createdate", "{0:yyyy-MM-dd HH:mm}") %></td>

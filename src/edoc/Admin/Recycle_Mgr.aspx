@@ -33,7 +33,7 @@
         <ItemTemplate>
             <tr>
                 <td><input type="checkbox" name="hf_ids" value="<%# Eval("id") %>" /></td>
-                <td><%# Eval("filename") %></td>
+                <td><%# HttpUtility.HtmlEncode(Eval("filename")) %></td>
                 <td><%# Eval("username") %></td>
                 <td><%# Eval("createdate", "{0:yyyy-MM-dd HH:mm}") %></td>
                 <td><%# Eval("deletedate", "{0:yyyy-MM-dd HH:mm}") %></td>
