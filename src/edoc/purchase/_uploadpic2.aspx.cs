@@ -40,7 +40,8 @@ namespace purchase.purchase
                 DataRow[] dr = dt.Select("path='" + path.Replace("'", "''") + "'");
                 if (dr.Length == 0)
                 {
-                    HttpContext.Current.Response.Write("{ 'errorcode':'16','errtext':'文件夹不存在'    }".Replace("'", "\""));
+                    string r = "{ 'errorcode':'16','errtext':'文件夹不存在'    }";
+                    HttpContext.Current.Response.Write(r.Replace("'", "\""));
                     return;
                 }
                 treeid = int.Parse(dr[0]["id"].ToString());
