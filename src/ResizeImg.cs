@@ -39,17 +39,16 @@ public class ResizeImg
 
     private static Size CalculateDimensions(Size oldSize, int targetSize)
     {
-        Size newSize;
-        newSize = new Size();
+        Size newSize = new Size();
         if (oldSize.Height > oldSize.Width)
         {
-            newSize.Width = (int)(oldSize.Width *( (float)targetSize / (float)oldSize.Height));
+            newSize.Width = (int)(oldSize.Width *( (float)targetSize / oldSize.Height));
             newSize.Height = targetSize;
         }
         else
         {
             newSize.Width = targetSize;
-            newSize.Height = (int)(oldSize.Height * ((float)targetSize / (float)oldSize.Width));
+            newSize.Height = (int)(oldSize.Height * ((float)targetSize / oldSize.Width));
         }
 
         return newSize;

@@ -31,7 +31,6 @@ namespace edoc.Admin
             {
             foreach (DataRow row in dt.Rows)
             {
-                string path = row["path"].ToString();
                
                 myCommand.CommandText = " select COUNT(*) from edoc_docs where isdelete=0 and treeid in (select id from edoc_folder where path like '" + row["path"]?.ToString() + "%')";
                 string c = myCommand.ExecuteScalar()?.ToString() ?? "";

@@ -34,8 +34,7 @@ namespace edoc.edoc
 
 
                 PageSecurity ps = new PageSecurity(int.Parse(treeid));
-                bool isR = ps.MayReadTree;
-                if (isR == false)
+                if (ps.MayReadTree == false)
                 {
                     Response.Redirect("../deny.aspx");
                     return;
@@ -89,7 +88,6 @@ namespace edoc.edoc
                 {
                     if (filepath.ToLower().EndsWith(".pdf"))
                     {
-                        string filepath_temp = filepath;
                         string prefix = "application/pdf";
                         byte[] data_temp;
                         using (System.IO.FileStream fs_temp = new System.IO.FileStream(HttpContext.Current.Server.MapPath(filepath), System.IO.FileMode.Open))
@@ -100,7 +98,7 @@ namespace edoc.edoc
                         fs_temp.Close();
                         }
                         string waterMark = UserHelper.GetUserName;
-                        string path_temp = AddPdfMark(waterMark, filepath_temp, prefix, (uint)data_temp.Length, data_temp, waterMark);
+                        string path_temp = AddPdfMark(waterMark, filepath, prefix, (uint)data_temp.Length, data_temp, waterMark);
                         if (isOpenInBroswer==true)
                         {
                             Response.Redirect(path_temp);

@@ -190,7 +190,7 @@ namespace edoc.edoc
             //调用数据库存 执行转移操作
             //更新子节点下
             string sql_update = " update edoc_folder set  parentid=" + newid + "  where id=" + treeid.ToString();
-            object recordsAffected = DBHelper.Instance.ExeScalar(sql_update);
+            DBHelper.Instance.ExeScalar(sql_update);
 
             string temp = strPathNew + treeid.ToString() + ".";
             string sql = " update edoc_folder set   path=replace(path,'" + strPathOld2 + "','" + temp + "')";

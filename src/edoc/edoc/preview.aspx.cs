@@ -65,8 +65,7 @@ namespace edoc.edoc
                     fileData = (byte[])sqlRd1["docs"];
                     sqlRd1.Close();
                     }
-                    System.IO.FileStream fs;
-                    using (fs = new System.IO.FileStream(absPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
+                    using (System.IO.FileStream fs = new System.IO.FileStream(absPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
                     {
                     long len1 = fileData.Length;
                     for (long i = 0; i < len1; i++)

@@ -178,8 +178,7 @@ select  id, foldername      FROM  [edoc_folder] where isdelete=0 and parentid=" 
                 treeid = int.Parse(Request.QueryString["id"]);
             }
             PageSecurity ps = new PageSecurity(treeid);
-            bool may1 = ps.MayReadTree;
-            if (!may1)
+            if (!ps.MayReadTree)
             {
                 return;
             }

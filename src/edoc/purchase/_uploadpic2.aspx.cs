@@ -27,7 +27,7 @@ namespace purchase.purchase
         private void SaveFile()
         {
             int treeid = int.Parse(HttpContext.Current.Request["id"]);
-            System.Data.DataTable dt = FolderTable(treeid); ;//treeid对应的目录表，计算相对路径用的。
+            System.Data.DataTable dt = FolderTable(treeid);//treeid对应的目录表，计算相对路径用的。
 
             //从path计算出treeid
 
