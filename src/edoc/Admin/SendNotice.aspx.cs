@@ -44,10 +44,10 @@ namespace edoc.admin
         protected void Button1_Click(object sender, EventArgs e)
         {
 
-            List<ThreeOpt> dic = GetData(txt_dt.Text);
+            List<FolderNotice> notices = GetData(txt_dt.Text);
 
             string content = "";
-            foreach (ThreeOpt v in dic)
+            foreach (FolderNotice v in notices)
             {
 
                 content += "<tr> <td> <div class=div1>" + v.treeid + " </div></td>   <td> <div class=div2>" + v.email + " </div></td> <td><div class=div3>" + v.docs + " </div></td> </tr> ";
@@ -57,7 +57,7 @@ namespace edoc.admin
             cnt.Text = content;
         }
 
-        public List<ThreeOpt> GetData(string dt)
+        public List<FolderNotice> GetData(string dt)
         {
             dt = (dt ?? "").Replace("'", "''");
 
@@ -66,7 +66,7 @@ namespace edoc.admin
 
             DataSet ds = DBHelper.Instance.ExeDataSet(sql);
 
-            List<ThreeOpt> dic = new List<ThreeOpt>();
+            List<FolderNotice> notices = new List<FolderNotice>();
             string list = "";
             string treeid = "";
             string email = "";
@@ -89,24 +89,24 @@ namespace edoc.admin
                 }
 
                 email = ExtUser.GetTreeEmail(treeid);
-                ThreeOpt v = new ThreeOpt();
+                FolderNotice v = new FolderNotice();
                 v.treeid = treeid;
                 v.email = email;
                 v.docs = list;
                 v.count = docindex;
-                dic.Add(v);
+                notices.Add(v);
 
             }
-            return dic;
+            return notices;
         }
 
         public void Do(string dt)
         {
 
 
-            List<ThreeOpt> dic = GetData(dt);
+            List<FolderNotice> notices = GetData(dt);
 
-            foreach (ThreeOpt v in dic)
+            foreach (FolderNotice v in notices)
             {
                 if (v.email.Trim() != "" && v.docs.Trim() != "")
                 {
@@ -225,7 +225,7 @@ namespace edoc.admin
         }
 
 
-        public class ThreeOpt
+        public class FolderNotice
         {
             public string treeid;
             public string email;

@@ -30,7 +30,7 @@ namespace Gallery.Gallery
 //根据以上url参数，我们在后台就可以处理：当每次接受到一小片时，保存到服务器为一个文件，
 // 全部分块上传完毕后，合并文件。  
                         int y = DateTime.Now.Year;
-                        int chunk1 = Convert.ToInt32(Request["chunk"]);
+                        int chunkIndex = Convert.ToInt32(Request["chunk"]);
                         int chunks = Convert.ToInt32(Request["chunks"]);
                         string curr = ChunkFolder(Server.MapPath("../uploads/bigfile/" + y.ToString() + "/"), Request["guid"]);
                         if (curr == null)
@@ -38,7 +38,7 @@ namespace Gallery.Gallery
                             HttpContext.Current.Response.Write("{\"chunked\" :\"true\",\"hasError\" :\"true\" }");
                             return;
                         }
-                        string toSaveFileName = curr + chunk1.ToString(); 
+                        string toSaveFileName = curr + chunkIndex.ToString(); 
                         if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(curr)))
                         {
                             System.IO.Directory.CreateDirectory(curr);
@@ -123,7 +123,6 @@ namespace Gallery.Gallery
                         {
                             byte[] bytes = System.IO.File.ReadAllBytes(file);
                             fs.Write(bytes, 0, bytes.Length);
-                            bytes = null;
                             System.IO.File.Delete(file);//删除分块 
                         }
                         fs.Flush();
@@ -171,7 +170,7 @@ namespace Gallery.Gallery
                         myConnection.Open();
                         try
                         {
-                        object id2 = myCommand.ExecuteScalar();
+                        myCommand.ExecuteScalar();
                         }
                         finally
                         {
@@ -232,7 +231,7 @@ namespace Gallery.Gallery
 
             string contentType = f.ContentType;
             int uid = UserHelper.GetUserId;
-            string username = UserHelper.GetUserName;;
+            string username = UserHelper.GetUserName;
 
             //获得文件和数据操作
 
@@ -276,7 +275,7 @@ namespace Gallery.Gallery
             myConnection.Open();
             try
             {
-            object id = myCommand.ExecuteScalar();
+            myCommand.ExecuteScalar();
             }
             finally
             {

@@ -46,11 +46,9 @@ namespace Portal.Portals
             {
                 items += li.Value+"#";
             }
-            string sql = "";
-           
-            sql = "<script>parent.SetUser('" + HttpUtility.JavaScriptStringEncode(items) + "'); var index = parent.layer.getFrameIndex(window.name);parent.layer.close(index);</script>";
+            string script = "<script>parent.SetUser('" + HttpUtility.JavaScriptStringEncode(items) + "'); var index = parent.layer.getFrameIndex(window.name);parent.layer.close(index);</script>";
                
-            this.Page.RegisterStartupScript("returnvalue", sql);
+            this.Page.RegisterStartupScript("returnvalue", script);
         }
 
         protected void Search_Click(object sender, EventArgs e)

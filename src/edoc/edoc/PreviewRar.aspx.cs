@@ -145,8 +145,8 @@ namespace edoc.edoc
             }
             else
             {
-                string urlyy = @"GetFile.aspx?path=" + Server.UrlEncode(FullName);
-                return " <a href=" + urlyy + "   >" + Name + " </a>";
+                string url = @"GetFile.aspx?path=" + Server.UrlEncode(FullName);
+                return " <a href=" + url + "   >" + Name + " </a>";
             }
         }
 

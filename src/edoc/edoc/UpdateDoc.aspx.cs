@@ -50,13 +50,13 @@ namespace edoc.edoc
 
                     #region 判断是否是原创作者
 
-                    string count = "0";
+                    string authorUid = "0";
                         SqlDataReader rd =DBHelper.Instance.ExeDataReader(" select treeid,uid,note,guid from edoc_docs where id=" + id + " and treeid=" + treeid );
 
                          rd.Read();
                         if(rd.HasRows)
                         {
-                        count = rd["uid"].ToString();
+                        authorUid = rd["uid"].ToString();
                         txt_comm.Text = rd["note"].ToString();
                         this.ViewState["guid"] = rd["guid"].ToString();
                         }
@@ -83,7 +83,6 @@ namespace edoc.edoc
             }
            
          
-            HttpFileCollection uploadFiles = System.Web.HttpContext.Current.Request.Files;
             HttpPostedFile f = UploadFile.PostedFile;
             
 

@@ -68,13 +68,13 @@ namespace edoc.javascript
             string parentpath = "";
             if(parentId!="0")
             {
-                string parentPath = (DBHelper.Instance.ExeScalar(" select path from  edoc_folder where id=" + treeid))?.ToString() ?? "";
+                string folderPath = (DBHelper.Instance.ExeScalar(" select path from  edoc_folder where id=" + treeid))?.ToString() ?? "";
                 parentpath = (DBHelper.Instance.ExeScalar("select path from edoc_folder where id=" + parentId))?.ToString() ?? "";
-                if(parentPath=="")
+                if(folderPath=="")
                 {
                     return;
                 }
-                if(parentpath.StartsWith(parentPath))
+                if(parentpath.StartsWith(folderPath))
                 {
                     return;
                 }
@@ -93,7 +93,7 @@ namespace edoc.javascript
                 parentpath = ".";
             }
             string sql = " update edoc_folder set  parentid=" + parentId + "  where id=" + treeid;
-            object o = DBHelper.Instance.ExeScalar(sql);
+            DBHelper.Instance.ExeScalar(sql);
             string _path = parentpath + treeid + ".";
             string sql2 = " update edoc_folder set   path=replace(path,'" + oldpath + "','" + _path + "')";
             DBHelper.Instance.ExeNonquery(sql2);
